@@ -439,7 +439,7 @@ namespace AStarPathfiner
                 print.Append(j % 10);
                 for (int i = 0; i < maze.GetLength(0); i++)
                 {
-                    print.Append((Char)maze[j, i]);
+                    print.Append((Char)maze[i, j]);
                 }
                 print.Append("\n");
             }

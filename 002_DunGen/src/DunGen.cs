@@ -22,6 +22,10 @@ namespace DunGen {
        public const int EMPTY = '0';
        public const int FLOOR = '.';
        public const int ENEMY = '*';
+       /// <summary>
+       /// The tile codes the generator writes: walls, room and corridor floor, and AddDoor's 'D'.
+       /// </summary>
+       public enum Tiles { Wall = WALL, Floor = FLOOR, Door = 'D' }
 
        AStarPathFinder  AStar;
 
