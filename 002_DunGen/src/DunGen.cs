@@ -506,9 +506,9 @@ namespace DunGen {
         /// Martix boundaries of the room.
         /// </summary>
         public int Left { get { return (int)(this.location.X - 1); }}
-        public int Right { get { return (int)(this.location.X + this.size.X + 2); } }
+        public int Right { get { return (int)(this.location.X + this.size.Y + 2); } }
         public int Top {get { return (int)(this.location.Y -1); }}        
-        public int Bottom { get { return (int)(this.location.Y + this.size.Y + 1); } }
+        public int Bottom { get { return (int)(this.location.Y + this.size.X + 1); } }
         /// <summary>
         /// returns a boolean is two rooms intersect. 
         /// </summary>
