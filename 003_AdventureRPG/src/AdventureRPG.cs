@@ -12,13 +12,6 @@ namespace AdventureRPG
     using Microsoft.Xna.Framework.Net;
     using Microsoft.Xna.Framework.Media;
 
-    public enum LookSensitivity
-    {
-        Low,
-        Medium,
-        High
-    }
-
     /// <summary>
     /// This is the main type for your game
     /// </summary>

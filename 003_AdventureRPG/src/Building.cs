@@ -7,6 +7,7 @@ using DunGen;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using SkinnedModel;
+using ArrayMapInt32 = int[,];
 
 namespace AdventureRPG
 {

@@ -11,8 +11,7 @@ using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using System;
 using System.Linq;
-using XELibrary;
-using XELibrary.ListMessageboxDialog;
+using XELibrary4;
 
 namespace AdventureRPG {
     /// <summary>

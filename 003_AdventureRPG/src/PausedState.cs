@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using XELibrary4;
 using AdventureRPG;
-using The_Soar_Across_The_Dunes;
 #endregion
 
 namespace AdventureRPG

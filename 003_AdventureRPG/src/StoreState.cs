@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-using XELibrary;
+using XELibrary4;
 using DPSF;
 using DPSF.ParticleSystems;
 
