@@ -28,16 +28,16 @@ namespace AdventureRPG
         /// the kills that open the exit ladder, Z their health, W their speed.
         /// </summary>
         static readonly Vector4[] levStats = {
-            new Vector4(6, 4, 50, 1.0f), new Vector4(7, 5, 55, 1.0f), new Vector4(8, 5, 60, 1.1f),
-            new Vector4(9, 6, 65, 1.1f), new Vector4(10, 7, 70, 1.2f),
-            new Vector4(8, 5, 70, 1.1f), new Vector4(9, 6, 75, 1.1f), new Vector4(10, 7, 80, 1.2f),
-            new Vector4(11, 7, 85, 1.2f), new Vector4(12, 8, 90, 1.3f),
-            new Vector4(10, 7, 90, 1.2f), new Vector4(11, 7, 95, 1.2f), new Vector4(12, 8, 100, 1.3f),
-            new Vector4(13, 9, 105, 1.3f), new Vector4(14, 10, 110, 1.4f),
-            new Vector4(12, 8, 110, 1.3f), new Vector4(13, 9, 115, 1.3f), new Vector4(14, 10, 120, 1.4f),
-            new Vector4(15, 10, 125, 1.4f), new Vector4(16, 11, 130, 1.5f),
-            new Vector4(14, 10, 130, 1.4f), new Vector4(15, 10, 135, 1.4f), new Vector4(16, 11, 140, 1.5f),
-            new Vector4(18, 12, 150, 1.5f), new Vector4(20, 14, 160, 1.6f)
+            new Vector4(6, 4, 50, 0.30f), new Vector4(7, 5, 55, 0.31f), new Vector4(8, 5, 60, 0.33f),
+            new Vector4(9, 6, 65, 0.34f), new Vector4(10, 7, 70, 0.35f),
+            new Vector4(8, 5, 70, 0.36f), new Vector4(9, 6, 75, 0.38f), new Vector4(10, 7, 80, 0.39f),
+            new Vector4(11, 7, 85, 0.40f), new Vector4(12, 8, 90, 0.41f),
+            new Vector4(10, 7, 90, 0.42f), new Vector4(11, 7, 95, 0.44f), new Vector4(12, 8, 100, 0.45f),
+            new Vector4(13, 9, 105, 0.46f), new Vector4(14, 10, 110, 0.47f),
+            new Vector4(12, 8, 110, 0.49f), new Vector4(13, 9, 115, 0.50f), new Vector4(14, 10, 120, 0.51f),
+            new Vector4(15, 10, 125, 0.53f), new Vector4(16, 11, 130, 0.54f),
+            new Vector4(14, 10, 130, 0.55f), new Vector4(15, 10, 135, 0.56f), new Vector4(16, 11, 140, 0.57f),
+            new Vector4(18, 12, 150, 0.59f), new Vector4(20, 14, 160, 0.60f)
         };
 
         /// <summary>
@@ -82,14 +82,14 @@ namespace AdventureRPG
         {
             game.Services.AddService(typeof(IPlayingState), this);
 
-            // Five blocks along the street in front of the player's start, each with its door
+            // Five blocks along the street, the first straight ahead of the player's start, each with its door
             // box on the front face.
             blockCenters = new Vector3[5];
             doorBoxes = new BoundingBox[5];
             List<BoundingBox> sceneBoxes = new List<BoundingBox>();
             for (int i = 0; i < blockCenters.Length; i++)
             {
-                blockCenters[i] = new Vector3(-40 + 20 * i, blockHalfSize.Y, -16);
+                blockCenters[i] = new Vector3(10 + 20 * i, blockHalfSize.Y, -16);
                 sceneBoxes.Add(new BoundingBox(blockCenters[i] - blockHalfSize, blockCenters[i] + blockHalfSize));
                 float front = blockCenters[i].Z + blockHalfSize.Z;
                 doorBoxes[i] = new BoundingBox(new Vector3(blockCenters[i].X - 1, 0, front),
