@@ -73,11 +73,22 @@ namespace Game.Tests
             return done();
         }
 
-        public void Hold(Keys key, int frames)
+        public void KeyDown(Keys key)
         {
             keys.Add(key);
-            Frames(frames);
+        }
+
+        public void KeyUp(Keys key)
+        {
             keys.Remove(key);
+        }
+
+        /// <summary>Holds the key for some frames, then lets it go for one.</summary>
+        public void Hold(Keys key, int frames)
+        {
+            KeyDown(key);
+            Frames(frames);
+            KeyUp(key);
             Frames(1);
         }
 

@@ -100,7 +100,7 @@ namespace Game.Tests
 
                 Fixture.Press(Keys.B);
                 Assert.Same(Game.StartMenuState.Value, State);
-                Assert.False(Game.Components.Contains(controls));
+                Assert.DoesNotContain(controls, Game.Components);
                 Assert.True(Game.StartMenuState.Value.Enabled);
             });
         }
