@@ -22,6 +22,7 @@ namespace AdventureRPG
         const int deathFrames = 60;
         const int chaseDistance = 10;
         const float ladderReach = 1.5f;
+        const float dungeonFogEnd = 25;
 
         /// <summary>
         /// One row per floor, row building * 5 + floor: X how many zombies rise (at most 20), Y
@@ -522,11 +523,10 @@ namespace AdventureRPG
 
             Matrix view = player.Camera.View;
             Matrix projection = player.Camera.Projection;
-            // The renderer may be software GL: only what the camera's frustum holds is drawn.
             BoundingFrustum frustum = new BoundingFrustum(view * projection);
 
             if (building < 0)
-                DrawCity(frustum, view, projection);
+                DrawCity(view, projection);
             else
                 DrawLevel(buildings[building].Levels[floor], frustum, view, projection);
 
@@ -538,7 +538,7 @@ namespace AdventureRPG
             base.Draw(gameTime);
         }
 
-        private void DrawCity(BoundingFrustum frustum, Matrix view, Matrix projection)
+        private void DrawCity(Matrix view, Matrix projection)
         {
             DrawModel(groundModel, Matrix.Identity, view, projection, fogType.City, null);
             for (int i = 0; i < blockCenters.Length; i++)
@@ -557,7 +557,7 @@ namespace AdventureRPG
         {
             foreach (SceneObject wall in level.WallGroup.InstanceObjects)
             {
-                if (frustum.Intersects(new BoundingSphere(wall.Position, 1.8f)))
+                if (InView(frustum, wall.Position, 1.8f))
                     DrawModel(level.WallGroup.InstanceModel, wall.InstanceTransforms, view, projection, fogType.Dungeon, null);
             }
             // The floor group holds the floor pieces and, above them, the ceiling pieces.
@@ -565,13 +565,13 @@ namespace AdventureRPG
             Texture2D ceilingTexture = ceilingTextures[level.CeilingTextureIndex];
             foreach (SceneObject piece in level.FloorGroup.InstanceObjects)
             {
-                if (frustum.Intersects(new BoundingSphere(piece.Position, 1.8f)))
+                if (InView(frustum, piece.Position, 1.8f))
                     DrawModel(level.FloorGroup.InstanceModel, piece.InstanceTransforms, view, projection, fogType.Dungeon,
                         piece.Model == level.FloorModel ? floorTexture : ceilingTexture);
             }
             foreach (SceneryObject decoration in level.Decorations)
             {
-                if (frustum.Intersects(new BoundingSphere(decoration.WorldPosition, 1)))
+                if (InView(frustum, decoration.WorldPosition, 1))
                     DrawModel(decoration.ObjectModel, decoration.Transform, view, projection, fogType.Dungeon, null);
             }
 
@@ -583,7 +583,7 @@ namespace AdventureRPG
 
             foreach (Zombie zombie in level.Zombies)
             {
-                if (!zombie.IsAlive || !frustum.Intersects(new BoundingSphere(zombie.Position, 1.5f)))
+                if (!zombie.IsAlive || !InView(frustum, zombie.Position, 1.5f))
                     continue;
                 Matrix[] bones = zombie.AnimationPlayer.GetSkinTransforms();
                 foreach (ModelMesh mesh in zombie.Model.Meshes)
@@ -599,6 +599,16 @@ namespace AdventureRPG
                     mesh.Draw();
                 }
             }
+        }
+
+        /// <summary>
+        /// The renderer may be software GL: only what the camera's frustum holds, short of where
+        /// the fog hides everything, is drawn.
+        /// </summary>
+        private bool InView(BoundingFrustum frustum, Vector3 position, float radius)
+        {
+            return Vector3.Distance(player.Camera.Position, position) < dungeonFogEnd + radius &&
+                frustum.Intersects(new BoundingSphere(position, radius));
         }
 
         private void DrawModel(Model model, Matrix world, Matrix view, Matrix projection, fogType fog, Texture2D texture)
@@ -629,7 +639,7 @@ namespace AdventureRPG
             effect.FogEnabled = true;
             effect.FogColor = FogColor(fog).ToVector3();
             effect.FogStart = fog == fogType.City ? 10 : 3;
-            effect.FogEnd = fog == fogType.City ? 40 : 25;
+            effect.FogEnd = fog == fogType.City ? 40 : dungeonFogEnd;
         }
 
         /// <summary>
