@@ -261,9 +261,9 @@ namespace AdventureRPG {
                         {
                             OurGame.PlayingState.Score -= weapons[displayedWeapon].WeaponCost;
 
-                            // unlockedTimer is not set here, so the unlocked banner drawn in Draw
-                            // does not appear after a purchase.
+                            // Shows the unlocked banner drawn in Draw for two seconds of frames.
                             maxUnlockedWeapon++;
+                            unlockedTimer = 120;
                         }
                         else
                         {

@@ -680,10 +680,10 @@ namespace AdventureRPG
             }
 
             OurGame.SpriteBatch.Begin();
-            OurGame.SpriteBatch.DrawString(font, "Health: " + player.Health, new Vector2(60, 40), Color.Red);
+            OurGame.SpriteBatch.DrawString(font, "Health: " + player.Health, new Vector2(60, 30), Color.Red);
             OurGame.SpriteBatch.DrawString(font, "Cash: $" + player.Score, new Vector2(60, 75), Color.Yellow);
-            OurGame.SpriteBatch.DrawString(font, place, new Vector2(900, 40), Color.White);
-            OurGame.SpriteBatch.DrawString(font, goal, new Vector2(900, 75), Color.White);
+            OurGame.SpriteBatch.DrawString(font, place, new Vector2(1220 - font.MeasureString(place).X, 30), Color.White);
+            OurGame.SpriteBatch.DrawString(font, goal, new Vector2(1220 - font.MeasureString(goal).X, 75), Color.White);
             OurGame.SpriteBatch.DrawString(font, weapon.Name + "   " + weapon.BulletsInClip + " / " +
                 player.TotalAmmo[player.CurrentWeapon], new Vector2(60, 640), Color.White);
             Vector2 promptSize = font.MeasureString(prompt);

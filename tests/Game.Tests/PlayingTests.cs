@@ -159,6 +159,7 @@ namespace Game.Tests
                 Guide.IsTrialMode = false;
                 Fixture.Press(Keys.X);
                 Assert.Equal(5000 - Weapons[2].WeaponCost, Game.PlayingState.Score);
+                Assert.True(Get<int>(loadout, "unlockedTimer") > 0);
                 Fixture.Press(Keys.A);
                 Assert.Equal(new[] { 2, 1 }, Player.Loadout);
                 Guide.IsTrialMode = true;
