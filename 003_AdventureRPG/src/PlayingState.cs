@@ -54,6 +54,9 @@ namespace AdventureRPG
         BoundingBox[] doorBoxes;
         Vector3[] blockCenters;
         Vector3 blockHalfSize = new Vector3(6, 5, 6);
+        /// <summary>
+        /// The store's counter, just behind where Player finds the store (storeLocation).
+        /// </summary>
         Vector3 storeCenter = new Vector3(0.1f, 1.25f, 47.5f);
         Vector3 storeHalfSize = new Vector3(1.5f, 1.25f, 1);
 

@@ -50,6 +50,8 @@ namespace Game.Tests
             Assert.Equal(fadeCode, Game.FadingState.FadeCode);
             Assert.True(Fixture.Until(() => State == Playing, 400));
             Fixture.Frames(1);
+            // The move was carried out once and the hand-over cleared.
+            Assert.False(Game.FadingState.NewLevel);
         }
 
         void IntoFirstBuilding()
