@@ -14,9 +14,9 @@ namespace DPSF.ParticleSystems
         #region "Particle, Emitter, Color and Movement Options"
 
         /// <summary>
-        /// Drop size range in world units. The player's eye is at 1.15, so these are 2 to 8 cm.
+        /// Drop size range in world units. The player's eye is at 1.15, so these are 5 to 12 cm.
         /// </summary>
-        float mfSizeMin = 0.02f, mfSizeMax = 0.08f;
+        float mfSizeMin = 0.05f, mfSizeMax = 0.12f;
 
         /// <summary>
         /// Number of drops in one splatter.
@@ -24,9 +24,10 @@ namespace DPSF.ParticleSystems
         int miBurstSize = 30;
 
         /// <summary>
-        /// Colour of a fresh drop; it multiplies the texture's colour.
+        /// Colour of a fresh drop; it multiplies the texture's colour, so white shows the blood
+        /// texture as it is.
         /// </summary>
-        Color mcBloodColor = new Color(140, 0, 0);
+        Color mcBloodColor = Color.White;
 
         #endregion
 
@@ -152,10 +153,10 @@ namespace DPSF.ParticleSystems
 
             cParticle.Position = Emitter.PositionData.Position;
 
-            // Units per second, mostly sideways and a little upward. Tilting the emitter tilts
-            // the whole spray.
-            Vector3 minVelocity = new Vector3(-2f, -0.5f, -2f);
-            Vector3 maxVelocity = new Vector3(2f, 2f, 2f);
+            // Units per second, mostly sideways and a little upward, fast enough to leave the body
+            // the burst starts in within a few updates. Tilting the emitter tilts the whole spray.
+            Vector3 minVelocity = new Vector3(-4f, -1f, -4f);
+            Vector3 maxVelocity = new Vector3(4f, 3f, 4f);
             cParticle.Velocity = DPSFHelper.RandomVectorBetweenTwoVectors(minVelocity, maxVelocity);
             cParticle.Velocity = Vector3.Transform(cParticle.Velocity, Emitter.OrientationData.Orientation);
 
