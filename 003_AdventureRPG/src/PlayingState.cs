@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -124,6 +125,13 @@ namespace AdventureRPG
             floorTextures = new Texture2D[] { Content.Load<Texture2D>(@"Textures\Floor0"), Content.Load<Texture2D>(@"Textures\Floor1") };
             ceilingTextures = new Texture2D[] { Content.Load<Texture2D>(@"Textures\Ceiling0"), Content.Load<Texture2D>(@"Textures\Ceiling1") };
             whiteTexture = Content.Load<Texture2D>(@"Textures\WhiteSquare");
+
+            // The lights never change, so they are set once here rather than on every draw.
+            foreach (Model model in new[] { zombie, floorModel, doorModel, groundModel, blockModel, ladderModel }
+                .Concat(wallModels).Concat(decorationModels))
+                foreach (ModelMesh mesh in model.Meshes)
+                    foreach (IEffectLights effect in mesh.Effects)
+                        effect.EnableDefaultLighting();
 
             city.HeightMapModel = groundModel;
             city.HeighMapInfo = groundModel.Tag as HeightMapInfo;
@@ -596,7 +604,6 @@ namespace AdventureRPG
                         effect.SetBoneTransforms(bones);
                         effect.View = view;
                         effect.Projection = projection;
-                        effect.EnableDefaultLighting();
                         SetFog(effect, fogType.Dungeon);
                     }
                     mesh.Draw();
@@ -623,7 +630,6 @@ namespace AdventureRPG
                     effect.World = world;
                     effect.View = view;
                     effect.Projection = projection;
-                    effect.EnableDefaultLighting();
                     effect.TextureEnabled = texture != null;
                     effect.Texture = texture;
                     SetFog(effect, fog);
