@@ -347,7 +347,7 @@ namespace AdventureRPG
 
             if (player.ButtonA)
             {
-                if (level.LevelCleared && floor < floorsPerBuilding - 1 && Near(level.EndPoint))
+                if (ExitOpen(level) && Near(level.EndPoint))
                     Fade((int)FadeCodes.GoingUp, Color.Black);
                 else if (Near(level.StartPoint))
                     Fade((int)(floor > 0 ? FadeCodes.GoingDown : FadeCodes.GotoCity), Color.Black);
@@ -505,6 +505,14 @@ namespace AdventureRPG
             }
         }
 
+        /// <summary>
+        /// Enough kills open the exit ladder, except on the top floor, which has none.
+        /// </summary>
+        private bool ExitOpen(Level level)
+        {
+            return level.LevelCleared && floor < floorsPerBuilding - 1;
+        }
+
         private bool Near(Vector3 point)
         {
             return Vector2.Distance(new Vector2(player.Position.X, player.Position.Z),
@@ -588,7 +596,7 @@ namespace AdventureRPG
 
             DrawModel(ladderModel, Matrix.CreateTranslation(level.StartPoint.X, 0, level.StartPoint.Z),
                 view, projection, fogType.Dungeon, null);
-            if (level.LevelCleared && floor < floorsPerBuilding - 1)
+            if (ExitOpen(level))
                 DrawModel(ladderModel, Matrix.CreateTranslation(level.EndPoint.X, 0, level.EndPoint.Z),
                     view, projection, fogType.Dungeon, null);
 
@@ -678,7 +686,7 @@ namespace AdventureRPG
                 int needed = level.ZombiesForNextLevel - player.ZombiesKilledPerLevel[building * floorsPerBuilding + floor];
                 goal = level.LevelEmpty ? "Floor empty" :
                        level.LevelCleared ? "Exit ladder open" : "Kills needed: " + needed;
-                if (level.LevelCleared && floor < floorsPerBuilding - 1 && Near(level.EndPoint))
+                if (ExitOpen(level) && Near(level.EndPoint))
                     prompt = "Press A to climb up";
                 else if (Near(level.StartPoint))
                     prompt = floor > 0 ? "Press A to climb down" : "Press A to leave the building";
