@@ -74,7 +74,7 @@ namespace AdventureRPG
         /// </summary>
         FadeCodes fadeMove;
         int targetBuilding;
-        bool buildingWasCleared;
+        bool buildingWasCleared, lastMessageShown;
 
         Model floorModel, doorModel, groundModel, blockModel, ladderModel;
         Model[] zombieModels, wallModels, weaponModels, decorationModels;
@@ -205,7 +205,7 @@ namespace AdventureRPG
             splatters.Clear();
 
             building = -1;
-            buildingWasCleared = false;
+            buildingWasCleared = lastMessageShown = false;
             OurGame.FadingState.NewLevel = false;
             player.UpdateLocal(buildings, null, null);
 
@@ -223,6 +223,9 @@ namespace AdventureRPG
             {
                 OurGame.FadingState.NewLevel = false;
                 FinishMove();
+                // A cut scene pushed by the move is now on top and takes this update.
+                if (GameManager.State != Value)
+                    return;
             }
 
             if (player.Health <= 0)
@@ -270,7 +273,17 @@ namespace AdventureRPG
 
             if (OurGame.buildingsCleared == buildings.Length)
             {
-                Fade(-2, Color.White);
+                // The second closing message follows the first, then the victory fade.
+                if (lastMessageShown)
+                {
+                    Fade(-2, Color.White);
+                }
+                else
+                {
+                    lastMessageShown = true;
+                    OurGame.CutSceneState.DoorNumber = buildings.Length;
+                    GameManager.PushState(OurGame.CutSceneState.Value, PlayerIndexInControl);
+                }
             }
             else if (player.ButtonA && player.AtDoor)
             {

@@ -384,13 +384,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AllFiveBuildingsClearedWinsThenTheMenuAndBuyScreen()
+        public void TheFifthBuildingClearedBringsBothClosingMessagesThenWinsThenTheMenuAndBuyScreen()
         {
             Run(() =>
             {
                 NewGame();
-                Game.buildingsCleared = 5;
-                Fixture.Frames(1);
+                Game.buildingsCleared = 4;
+                StandAt(new Vector3(90, 1, -9.5f));
+                UseAndFade((int)FadeCodes.NextLevel);
+                for (int f = 1; f < 5; f++)
+                    Buildings[4].Levels[f].LevelEmpty = true;
+                foreach (Zombie zombie in Level.Zombies.Where(z => z.IsAlive))
+                    zombie.Health = 0;
+
+                Assert.True(Fixture.Until(() => State == Game.CutSceneState.Value, 600));
+                Assert.Equal(5, Game.buildingsCleared);
+                Assert.Equal(4, Get<int>(Game.CutSceneState, "doorNumber"));
+                Fixture.Press(Keys.B);
+                Assert.True(Fixture.Until(() => State == Game.CutSceneState.Value, 5));
+                Assert.Equal(5, Get<int>(Game.CutSceneState, "doorNumber"));
+                Fixture.Press(Keys.B);
+                Assert.True(Fixture.Until(() => State == Game.FadingState.Value, 5));
                 Assert.Equal(-2, Game.FadingState.FadeCode);
                 Assert.True(Fixture.Until(() => State == Game.WinnerState.Value, 400));
                 Assert.False(Manager.ContainsState(Playing));
