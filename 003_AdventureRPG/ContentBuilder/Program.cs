@@ -1,5 +1,6 @@
 // Writes the game's blank placeholder content (textures, sounds, models) into the Content folder given as the argument.
-// Fonts are built by the MonoGame content builder instead (see build-content.sh). The .xnb layouts follow MonoGame's
+// Fonts are built by the MonoGame content builder instead (see build-content.sh); only ShlopFont's line spacing is set
+// here. The .xnb layouts follow MonoGame's
 // content readers (ModelReader, VertexBufferReader, IndexBufferReader, BasicEffectReader, SkinnedEffectReader,
 // SoundEffectReader): uncompressed, platform 'd' (DesktopGL), version 5.
 using System;
@@ -36,6 +37,8 @@ namespace ContentBuilder
         static void Main(string[] args)
         {
             content = args[0];
+
+            LineSpacing("ShlopFont", 43);
 
             Png("DevSplash", 1280, 720, new Color(30, 30, 40));
             Png("StartScreen", 1280, 720, new Color(40, 20, 20));
@@ -108,6 +111,45 @@ namespace ContentBuilder
                 });
 
             Zombie();
+        }
+
+        /// <summary>
+        /// The menus and the store's cursor step 43 px a line, more than the narrow placeholder face gives and more
+        /// than a .spritefont can say, so it is written into the built font, after what SpriteFontReader reads first:
+        /// the texture, the glyph and cropping rectangles and the characters.
+        /// </summary>
+        static void LineSpacing(string font, int lineSpacing)
+        {
+            using FileStream file = File.Open(Path.Combine(content, "Fonts", font + ".xnb"), FileMode.Open);
+            BinaryReader r = new BinaryReader(file, Encoding.UTF8, true);
+            r.ReadBytes(10);                    // XNBd, version, flags, file size
+            int readers = r.Read7BitEncodedInt();
+            for (int i = 0; i < readers; i++)
+            {
+                r.ReadString();
+                r.ReadInt32();
+            }
+            r.Read7BitEncodedInt();             // shared resources
+            r.Read7BitEncodedInt();             // the font's reader
+            r.Read7BitEncodedInt();             // the texture's reader
+            r.ReadBytes(12);                    // format, width, height
+            int levels = r.ReadInt32();
+            for (int i = 0; i < levels; i++)
+            {
+                r.ReadBytes(r.ReadInt32());
+            }
+            for (int list = 0; list < 2; list++)
+            {
+                r.Read7BitEncodedInt();
+                r.ReadBytes(16 * r.ReadInt32());
+            }
+            r.Read7BitEncodedInt();
+            int characters = r.ReadInt32();
+            for (int i = 0; i < characters; i++)
+            {
+                r.ReadChar();
+            }
+            new BinaryWriter(file).Write(lineSpacing);
         }
 
         /// <summary>

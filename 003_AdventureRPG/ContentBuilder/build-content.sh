@@ -2,7 +2,8 @@
 # Regenerates the game's placeholder content in 003_AdventureRPG/Content. The outputs are committed, so the game and CI
 # never run this; run it only to change the placeholders.
 # Fonts: the MonoGame content builder (dotnet-mgcb, a local tool in .config/dotnet-tools.json) builds Content/Source/*.spritefont
-# (DejaVu Sans, found through fontconfig) for DesktopGL into Content/Fonts. Everything else: ContentBuilder.
+# (DejaVu Sans, and DejaVu Sans Condensed from fonts-dejavu-extra, found through fontconfig) for DesktopGL into Content/Fonts.
+# Everything else, and ShlopFont's line spacing: ContentBuilder.
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 content="$here/../Content"
