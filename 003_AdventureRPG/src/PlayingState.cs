@@ -24,6 +24,11 @@ namespace AdventureRPG
         const int chaseDistance = 10;
         const float ladderReach = 1.5f;
         const float dungeonFogEnd = 25;
+        /// <summary>
+        /// The weapon in hand: its size, and where it sits in front of the camera (low and to the right).
+        /// </summary>
+        const float weaponScale = 0.15f;
+        static readonly Vector3 weaponOffset = new Vector3(0.22f, -0.18f, -0.5f);
 
         /// <summary>
         /// One row per floor, row building * 5 + floor: X how many zombies rise (at most 20), Y
@@ -566,6 +571,7 @@ namespace AdventureRPG
             particleManager.SetCameraPositionForAllParticleSystems(player.Camera.Position);
             particleManager.DrawAllParticleSystems();
 
+            DrawWeapon(view, projection, fog);
             DrawHud();
             base.Draw(gameTime);
         }
@@ -630,6 +636,31 @@ namespace AdventureRPG
                     mesh.Draw();
                 }
             }
+        }
+
+        /// <summary>
+        /// The current weapon, turned to point ahead as LoadoutState turns it and tipped up by its
+        /// recoil. The scope view hides it, since the camera carries the kick then.
+        /// </summary>
+        private void DrawWeapon(Matrix view, Matrix projection, fogType fog)
+        {
+            if (player.ScopeView)
+                return;
+
+            Model model = weapons[player.CurrentWeapon].Model;
+            // LoadoutState lights the same models brightly for its console; here they take the scene's light.
+            foreach (ModelMesh mesh in model.Meshes)
+                foreach (BasicEffect effect in mesh.Effects)
+                {
+                    effect.EnableDefaultLighting();
+                    effect.EmissiveColor = Vector3.Zero;
+                }
+            // Over everything drawn so far, so a wall the player stands against does not cut into it.
+            GraphicsDevice.Clear(ClearOptions.DepthBuffer, Color.Black, 1, 0);
+            Matrix world = Matrix.CreateScale(weaponScale) * Matrix.CreateRotationX(-MathHelper.PiOver2) *
+                Matrix.CreateRotationY(-MathHelper.PiOver2) * Matrix.CreateRotationX(MathHelper.ToRadians(player.WeaponAngle)) *
+                Matrix.CreateTranslation(weaponOffset) * Matrix.Invert(view);
+            DrawModel(model, world, view, projection, fog, null);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using AdventureRPG;
 using XELibrary4;
@@ -318,6 +319,44 @@ namespace Game.Tests
                 Fixture.Frames(15);
                 Assert.True(Player.ScopeView);
                 Assert.True(Player.Camera.Projection.M11 > ironSights);
+                Fixture.KeyUp(Keys.G);
+            });
+        }
+
+        static BasicEffect HeldEffect(Weapon weapon)
+        {
+            return (BasicEffect)weapon.Model.Meshes[0].Effects[0];
+        }
+
+        [Fact]
+        public void TheWeaponInHandShowsLowRightKicksUpWhenFiredChangesWithYAndHidesInTheScope()
+        {
+            Run(() =>
+            {
+                IntoFirstBuilding();
+                FaceOneZombie().IsAlive = false;
+
+                // Where the last draw put the revolver, in the camera's space: low, right, ahead, pointing ahead.
+                Matrix held = HeldEffect(Weapons[0]).World * Player.Camera.View;
+                Assert.True(held.Translation.X > 0 && held.Translation.Y < 0 && held.Translation.Z < 0);
+                Assert.Equal(0, Vector3.TransformNormal(-Vector3.UnitX, held).Y, 4);
+
+                Fixture.KeyDown(Keys.F);
+                Assert.True(Fixture.Until(() => Player.WeaponAngle > 0, 5));
+                Assert.True(Vector3.TransformNormal(-Vector3.UnitX, HeldEffect(Weapons[0]).World * Player.Camera.View).Y > 0);
+                Fixture.KeyUp(Keys.F);
+                Fixture.Frames(10);
+                Assert.Equal(0, Vector3.TransformNormal(-Vector3.UnitX, HeldEffect(Weapons[0]).World * Player.Camera.View).Y, 4);
+
+                HeldEffect(Weapons[1]).World = Matrix.Identity;
+                Fixture.Press(Keys.Y);
+                Assert.Equal(held.Translation.X, (HeldEffect(Weapons[1]).World * Player.Camera.View).Translation.X, 3);
+
+                HeldEffect(Weapons[1]).World = Matrix.Identity;
+                Fixture.KeyDown(Keys.G);
+                Fixture.Frames(2);
+                Assert.True(Player.ScopeView);
+                Assert.Equal(Matrix.Identity, HeldEffect(Weapons[1]).World);
                 Fixture.KeyUp(Keys.G);
             });
         }
