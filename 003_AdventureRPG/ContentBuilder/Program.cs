@@ -116,12 +116,14 @@ namespace ContentBuilder
         /// <summary>
         /// The menus and the store's cursor step 43 px a line, more than the narrow placeholder face gives and more
         /// than a .spritefont can say, so it is written into the built font, after what SpriteFontReader reads first:
-        /// the texture, the glyph and cropping rectangles and the characters.
+        /// the texture, the glyph and cropping rectangles and the characters. The glyphs move down by half the added
+        /// space (their cropping Y), so they keep to the middle of the line.
         /// </summary>
         static void LineSpacing(string font, int lineSpacing)
         {
             using FileStream file = File.Open(Path.Combine(content, "Fonts", font + ".xnb"), FileMode.Open);
             BinaryReader r = new BinaryReader(file, Encoding.UTF8, true);
+            BinaryWriter w = new BinaryWriter(file);
             r.ReadBytes(10);                    // XNBd, version, flags, file size
             int readers = r.Read7BitEncodedInt();
             for (int i = 0; i < readers; i++)
@@ -138,18 +140,29 @@ namespace ContentBuilder
             {
                 r.ReadBytes(r.ReadInt32());
             }
-            for (int list = 0; list < 2; list++)
-            {
-                r.Read7BitEncodedInt();
-                r.ReadBytes(16 * r.ReadInt32());
-            }
+            r.Read7BitEncodedInt();
+            r.ReadBytes(16 * r.ReadInt32());    // glyphs
+            r.Read7BitEncodedInt();
+            int glyphs = r.ReadInt32();
+            long cropping = file.Position;
+            r.ReadBytes(16 * glyphs);
             r.Read7BitEncodedInt();
             int characters = r.ReadInt32();
             for (int i = 0; i < characters; i++)
             {
                 r.ReadChar();
             }
-            new BinaryWriter(file).Write(lineSpacing);
+            int drop = (lineSpacing - r.ReadInt32()) / 2;
+            file.Position -= 4;
+            w.Write(lineSpacing);
+
+            for (int i = 0; i < glyphs; i++)
+            {
+                file.Position = cropping + 16 * i + 4;
+                int y = r.ReadInt32();
+                file.Position -= 4;
+                w.Write(y + drop);
+            }
         }
 
         /// <summary>
