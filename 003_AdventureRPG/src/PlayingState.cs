@@ -228,9 +228,6 @@ namespace AdventureRPG
             {
                 OurGame.FadingState.NewLevel = false;
                 FinishMove();
-                // A cut scene pushed by the move is now on top and takes this update.
-                if (GameManager.State != Value)
-                    return;
             }
 
             if (player.Health <= 0)
@@ -278,12 +275,12 @@ namespace AdventureRPG
 
             if (OurGame.buildingsCleared == buildings.Length)
             {
-                // The second closing message follows the first, then the victory fade.
+                // The second closing message follows the first, once that is dismissed, then the victory fade.
                 if (lastMessageShown)
                 {
                     Fade(-2, Color.White);
                 }
-                else
+                else if (GameManager.State == Value)
                 {
                     lastMessageShown = true;
                     OurGame.CutSceneState.DoorNumber = buildings.Length;
