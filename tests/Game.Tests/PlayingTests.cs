@@ -328,6 +328,12 @@ namespace Game.Tests
             return (BasicEffect)weapon.Model.Meshes[0].Effects[0];
         }
 
+        /// <summary>Where the last draw put the weapon, in the camera's space.</summary>
+        Matrix Held(Weapon weapon)
+        {
+            return HeldEffect(weapon).World * Player.Camera.View;
+        }
+
         [Fact]
         public void TheWeaponInHandShowsLowRightKicksUpWhenFiredChangesWithYAndHidesInTheScope()
         {
@@ -336,21 +342,21 @@ namespace Game.Tests
                 IntoFirstBuilding();
                 FaceOneZombie().IsAlive = false;
 
-                // Where the last draw put the revolver, in the camera's space: low, right, ahead, pointing ahead.
-                Matrix held = HeldEffect(Weapons[0]).World * Player.Camera.View;
+                // The revolver: low, right, ahead, pointing ahead.
+                Matrix held = Held(Weapons[0]);
                 Assert.True(held.Translation.X > 0 && held.Translation.Y < 0 && held.Translation.Z < 0);
                 Assert.Equal(0, Vector3.TransformNormal(-Vector3.UnitX, held).Y, 4);
 
                 Fixture.KeyDown(Keys.F);
                 Assert.True(Fixture.Until(() => Player.WeaponAngle > 0, 5));
-                Assert.True(Vector3.TransformNormal(-Vector3.UnitX, HeldEffect(Weapons[0]).World * Player.Camera.View).Y > 0);
+                Assert.True(Vector3.TransformNormal(-Vector3.UnitX, Held(Weapons[0])).Y > 0);
                 Fixture.KeyUp(Keys.F);
                 Fixture.Frames(10);
-                Assert.Equal(0, Vector3.TransformNormal(-Vector3.UnitX, HeldEffect(Weapons[0]).World * Player.Camera.View).Y, 4);
+                Assert.Equal(0, Vector3.TransformNormal(-Vector3.UnitX, Held(Weapons[0])).Y, 4);
 
                 HeldEffect(Weapons[1]).World = Matrix.Identity;
                 Fixture.Press(Keys.Y);
-                Assert.Equal(held.Translation.X, (HeldEffect(Weapons[1]).World * Player.Camera.View).Translation.X, 3);
+                Assert.Equal(held.Translation.X, Held(Weapons[1]).Translation.X, 3);
 
                 HeldEffect(Weapons[1]).World = Matrix.Identity;
                 Fixture.KeyDown(Keys.G);
