@@ -130,6 +130,8 @@ namespace AStarPathfiner
                     }
                 }
             }
+            if (no_solution)
+                return null;
             //reset the marker
             x = (int)endPoint.X;
             y = (int)endPoint.Y;
@@ -170,8 +172,9 @@ namespace AStarPathfiner
         /// <returns> A path</returns>
         public List<Vector2> AStar()
         {
-            // openList and closedList are fields and are never cleared here, so nodes from an
-            // earlier call stay in them.
+            // openList and closedList are fields; clearing them drops the nodes of an earlier call.
+            openList.Clear();
+            closedList.Clear();
             openList.Add(new PathNode(startPoint));
 
             while( openList.Count > 0)

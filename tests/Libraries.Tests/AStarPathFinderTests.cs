@@ -41,6 +41,21 @@ namespace Libraries.Tests
             int[,] maze = Grid("...#.",
                                "...#.");
             Assert.Null(new AStarPathFinder(maze, new Vector2(0, 0), new Vector2(4, 1), 0).AStar());
+
+            int[,] zeros = new int[5, 2];
+            zeros[3, 0] = zeros[3, 1] = 1;
+            Assert.Null(new AStarPathFinder(zeros, new Vector2(0, 0), new Vector2(4, 1), 0).AStar(false));
+        }
+
+        [Fact]
+        public void AStarAgainOnTheSameFinderSearchesAfresh()
+        {
+            AStarPathFinder finder = new AStarPathFinder(Grid("....."), new Vector2(0, 0), new Vector2(2, 0), 0);
+            Assert.Equal(Points(0, 0, 1, 0, 2, 0), finder.AStar());
+            // Back the other way, through the cells the first search closed.
+            finder.StartPoint = new Vector2(4, 0);
+            finder.EndPoint = new Vector2(0, 0);
+            Assert.Equal(Points(4, 0, 3, 0, 2, 0, 1, 0, 0, 0), finder.AStar());
         }
 
         [Fact]
