@@ -186,7 +186,7 @@ namespace AdventureRPG
                 selected = Entries.Length - 1;
 
             // Check for wrapping down
-            if (selected == Entries.Length)
+            if (selected >= Entries.Length)
                 // Go back to the start
                 selected = 0;
 

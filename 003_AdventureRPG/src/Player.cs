@@ -655,8 +655,7 @@ namespace AdventureRPG
 
         public void FireWeapon(Zombie[] smileys, List<BoundingBox> levBoxes, Weapon[] weapons, PacketWriter packetWriter, bool isHost, byte packetType)
         {
-            // Shotgun spread only shifts the ray along Z in world space, so the pellet spread does
-            // not turn with the view.
+            // Shotgun spread is given along Z; ProcessShot turns it to the view's sideways axis.
             Vector3[] offsets = new Vector3[5];
             offsets[0] = Vector3.Zero;
             offsets[1] = new Vector3(0,0,0.01F);
@@ -669,9 +668,7 @@ namespace AdventureRPG
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    // gotOne keeps only the last pellet's result, so the yell plays only if the
-                    // fifth pellet hits.
-                    gotOne = ProcessShot(offsets, i, smileys, levBoxes, weapons, packetWriter, isHost, packetType);
+                    gotOne |= ProcessShot(offsets, i, smileys, levBoxes, weapons, packetWriter, isHost, packetType);
                 }
             }
             else
@@ -692,7 +689,7 @@ namespace AdventureRPG
         {
             bool gotOne = false;
             // First we test the level rings and cake
-            Ray ray = new Ray(camera.Position, GetCameraDirection() + spread[i]);
+            Ray ray = new Ray(camera.Position, GetCameraDirection() + Vector3.Transform(spread[i], Matrix.CreateRotationY(MathHelper.ToRadians(camera.cameraYaw + 90))));
             // Walls start at 2000 and zombies at 3000, so with no wall in the way any zombie hit
             // counts as nearer.
             Nullable<float> closestWallHit = 2000;
@@ -717,10 +714,13 @@ namespace AdventureRPG
                 // is 0.07 in radius, lifted 0.05 up.
                 Vector3 headPos = smiley.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0, 0.05F, 0);     // 13 is the bone for the head.  We're out to make a sphere arround the spine
                 Nullable<float> hitH = ray.Intersects(new BoundingSphere(headPos, 0.07F));     // (Other parameter is radius)
-                // When both body and head are hit, HeadShot stays false, so a head hit only counts
-                // when the ray misses the body box.
+                // A ray through the head sphere is a head shot, whether or not it also crosses the
+                // body box.
                 if (hitB.HasValue && hitH.HasValue)
+                {
+                    smiley.HeadShot = true;
                     hitB = Math.Min((float)hitB, (float)hitH);     // both scalars, pick the closest
+                }
                 else if (hitB.HasValue)
                     hitB = hitB; // we hit the body
                 else if (hitH.HasValue)
@@ -789,7 +789,7 @@ namespace AdventureRPG
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    gotOne = ProcessShot(offsets, i, smileys, levBoxes, weapons, splatParts, partManager);
+                    gotOne |= ProcessShot(offsets, i, smileys, levBoxes, weapons, splatParts, partManager);
                 }
             }
             else
@@ -819,7 +819,7 @@ namespace AdventureRPG
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    gotOne = ProcessShot(offsets, i, smileys, levBoxes, weapons, splatParts, partManager);
+                    gotOne |= ProcessShot(offsets, i, smileys, levBoxes, weapons, splatParts, partManager);
                 }
             }
             else
@@ -840,7 +840,7 @@ namespace AdventureRPG
         {
             bool gotOne = false;
             // First we test the level rings and cake
-            Ray ray = new Ray(camera.Position, GetCameraDirection() + spread[i]);
+            Ray ray = new Ray(camera.Position, GetCameraDirection() + Vector3.Transform(spread[i], Matrix.CreateRotationY(MathHelper.ToRadians(camera.cameraYaw + 90))));
             Nullable<float> closestWallHit = 2000;
             foreach (BoundingBox box in levBoxes)
             {
@@ -874,7 +874,10 @@ namespace AdventureRPG
                     Vector3 headPos = smiley.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0,0.05F,0);     // 13 is the bone for the head.  We're out to make a sphere arround the spine
                     Nullable<float> hitH = ray.Intersects(new BoundingSphere(headPos, 0.07F));     // (Other parameter is radius)
                     if (hitB.HasValue && hitH.HasValue)
+                    {
+                        smiley.HeadShot = true;
                         hitB = Math.Min((float)hitB, (float)hitH);     // both scalars, pick the closest
+                    }
                     else if (hitB.HasValue)
                         hitB = hitB; // we hit the body
                     else if (hitH.HasValue)

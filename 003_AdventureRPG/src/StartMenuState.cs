@@ -108,11 +108,11 @@ namespace AdventureRPG
             {
                 if (Guide.IsTrialMode)
                 {
-                    MenuSelected(player, 7);
+                    MenuSelected(player, 3);
                 }
                 else
                 {
-                    MenuSelected(player, 6);
+                    MenuSelected(player, 2);
                 }
             }
 

@@ -56,6 +56,15 @@ namespace Game.Tests
                 Assert.Equal(4, ((StartMenuState)Game.StartMenuState).Entries.Length);
                 Fixture.Press(Keys.Up);
                 Assert.True(Game.sound.IsPlaying("Click"));
+                // Down and Right in one update on the last entry also wrap to Play.
+                Fixture.KeyDown(Keys.Down);
+                Fixture.KeyDown(Keys.Right);
+                Fixture.Frames(1);
+                Fixture.KeyUp(Keys.Right);
+                Fixture.KeyUp(Keys.Down);
+                Fixture.Frames(1);
+                Assert.Equal(0, Get<int>(Game.StartMenuState, "selected"));
+                Fixture.Press(Keys.Up);
                 Fixture.Press(Keys.Space);
                 // Up from Play wraps to the last entry, Title.
                 Assert.Same(Game.TitleIntroState.Value, State);

@@ -64,21 +64,21 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Puts the player on a floor cell with three more floor cells and no box ahead along +X,
-        /// looking that way, with every zombie but one laid to rest and that one frozen two units
-        /// ahead.
+        /// Puts the player on a floor cell with three more floor cells and no box ahead along +X
+        /// (or -Z), looking that way, with every zombie but one laid to rest and that one frozen two
+        /// units ahead.
         /// </summary>
-        Zombie FaceOneZombie()
+        Zombie FaceOneZombie(bool alongZ = false)
         {
             Level level = Level;
             int[,] map = level.Dungeon.GetTileMap();
-            Vector3 eye = Vector3.Zero;
-            for (int r = 1; r < map.GetLength(0) - 4 && eye == Vector3.Zero; r++)
-                for (int c = 1; c < map.GetLength(1) - 1 && eye == Vector3.Zero; c++)
+            Vector3 eye = Vector3.Zero, ahead = alongZ ? -Vector3.UnitZ : Vector3.UnitX;
+            for (int r = 4; r < map.GetLength(0) - 4 && eye == Vector3.Zero; r++)
+                for (int c = 4; c < map.GetLength(1) - 4 && eye == Vector3.Zero; c++)
                 {
                     Vector3 at = new Vector3(r * 2, 1.15f, c * 2);
-                    Ray ray = new Ray(at, Vector3.UnitX);
-                    if (Enumerable.Range(0, 4).All(k => map[r + k, c] == DunGen.DunGen.FLOOR) &&
+                    Ray ray = new Ray(at, ahead);
+                    if (Enumerable.Range(0, 4).All(k => map[r + k * (int)ahead.X, c + k * (int)ahead.Z] == DunGen.DunGen.FLOOR) &&
                         level.BoundingBoxes.All(box => !(ray.Intersects(box) < 6)) &&
                         !new BoundingSphere(at, 1).Intersects(new BoundingSphere(level.StartPoint, 1.5f)))
                         eye = at;
@@ -86,10 +86,10 @@ namespace Game.Tests
             Zombie target = level.Zombies[0];
             foreach (Zombie zombie in level.Zombies)
                 zombie.IsAlive = zombie == target;
-            target.Position = eye + new Vector3(2, 0, 0);
+            target.Position = eye + 2 * ahead;
             target.JustHitCounter = 100000;
             StandAt(eye);
-            Player.Camera.cameraYaw = -90;
+            Player.Camera.cameraYaw = alongZ ? 0 : -90;
             Player.Camera.cameraPitch = 0;
             Fixture.Frames(1);
             return target;
@@ -275,6 +275,45 @@ namespace Game.Tests
                 Assert.Equal(1, Player.ZombiesKilledPerLevel[0]);
                 Assert.Equal(5, Level.LiveZombies);
                 Assert.Empty(Get<List<BloodSplatter>>(Playing, "splatters"));
+            });
+        }
+
+        [Fact]
+        public void AHeadHitThroughTheBodyBoxIsAHeadShotAndShotgunPelletsSpreadAcrossTheView()
+        {
+            Run(() =>
+            {
+                IntoFirstBuilding();
+                Zombie zombie = FaceOneZombie(true);
+                zombie.Health = 1000;
+
+                // Looking down on the head from beyond it, the ray goes on into the body box.
+                Vector3 eye = Player.Position;
+                Vector3 head = zombie.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0, 0.05f, 0);
+                Vector3 beyond = head - (zombie.BoundBox.Min + zombie.BoundBox.Max) / 2;
+                beyond.Y = 0;
+                StandAt(head + 2 * Vector3.Normalize(beyond) + new Vector3(0, 2, 0));
+                Vector3 aim = Vector3.Normalize(head - Player.Camera.Position);
+                Assert.True(new Ray(Player.Camera.Position, aim).Intersects(zombie.BoundBox).HasValue);
+                Player.Camera.cameraPitch = MathHelper.ToDegrees((float)Math.Asin(aim.Y));
+                Player.Camera.cameraYaw = MathHelper.ToDegrees((float)Math.Atan2(-aim.X, -aim.Z));
+                Fixture.Press(Keys.F);
+                Assert.Equal(200, Game.PlayingState.Score);
+                Assert.Equal(1000 - Weapons[0].HeadShotDamage, zombie.Health);
+
+                // Facing along -Z, the shotgun's pellets to one side hit a zombie that the middle
+                // pellet passes by.
+                Fixture.Frames(Weapons[0].ShotDelay);
+                StandAt(eye);
+                Player.Camera.cameraYaw = 0;
+                Player.Camera.cameraPitch = 0;
+                Player.Loadout[0] = 3;
+                zombie.JustHitCounter = 100000;
+                zombie.Position = Player.Position + new Vector3(0.22f, 0, -4);
+                Fixture.Frames(2);
+                Assert.False(new Ray(Player.Camera.Position, Player.GetCameraDirection()).Intersects(zombie.BoundBox).HasValue);
+                Fixture.Press(Keys.F);
+                Assert.Equal(1000 - Weapons[0].HeadShotDamage - 2 * Weapons[3].Damage, zombie.Health);
             });
         }
 
