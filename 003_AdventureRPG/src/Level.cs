@@ -118,13 +118,13 @@ namespace AdventureRPG
 
         /// <summary>
         /// Builds a dungeon with a random tile map. The constructor order matters: objectPositions
-        /// must exist before getObjectSpawn runs. The five object spawns are picked before
-        /// SetLadderPositions, so startPoint and endPoint are still zero vectors when they are
-        /// checked; only the ladders themselves are then added to avoid overlap.
+        /// must exist before SetLadderPositions and getObjectSpawn run, and the ladders are placed
+        /// first so the five object spawns keep away from them.
         /// </summary>
         public Level(int totSurvivors, int totZombies, int zombies4NextLvl, GraphicsDevice gDevice)
         {
             dungeon = new DunGen.DunGen(100, 100, 2, 2, 7, 7, 100);
+            dungeon.GenerateDungeon();
             dungeonTiles = dungeon.GenerateTileMap();
 
             
@@ -140,13 +140,12 @@ namespace AdventureRPG
             levelSpriteBatch = new SpriteBatch(graphicsDevice);
 
             objectPositions = new List<Vector2>();
+            SetLadderPositions();
             for (int i = 0; i < 5; i++)
             {
-                objectPositions.Add(getObjectSpawn());
+                getObjectSpawn();
             }
             SetTextureIndexes();
-
-            SetLadderPositions();
         }
 
         public int FloorTextureIndex { get { return floorTextureIndex; } }
@@ -164,7 +163,7 @@ namespace AdventureRPG
         /// Keeps drawing random room cells until the cell is surrounded on all sides by tile 46, is
         /// not already taken, and lies at least 2 grid cells from both ladders. The loop has no
         /// cap, so a map with no such cell never returns. The chosen cell is added to
-        /// objectPositions here, and the constructor adds it once more.
+        /// objectPositions here.
         /// </summary>
         public Vector2 getObjectSpawn()
         {
@@ -520,6 +519,7 @@ namespace AdventureRPG
             wallGroup.InstanceModelBones = new Matrix[wallGroup.InstanceModel.Bones.Count];
             wallGroup.InstanceModel.CopyAbsoluteBoneTransformsTo(wallGroup.InstanceModelBones);
             wallGroup.InstanceObjects.Clear();
+            floorGroup.InstanceObjects.Clear();
 
             for (int x = 0; x < dungeon.Height; x++)
             {
@@ -550,7 +550,6 @@ namespace AdventureRPG
                     floorGroup.InstanceModel = model;
                     floorGroup.InstanceModelBones = new Matrix[floorGroup.InstanceModel.Bones.Count];
                     floorGroup.InstanceModel.CopyAbsoluteBoneTransformsTo(floorGroup.InstanceModelBones);
-                    wallGroup.InstanceObjects.Clear();
 
                     if (dungeonTiles[x, y] == (int)DunGen.DunGen.Tiles.Floor)
                     {
@@ -564,7 +563,7 @@ namespace AdventureRPG
                         mat.M42 = pos.Y;
                         mat.M43 = pos.Z;
                         sceObject.InstanceTransforms = mat;
-                        wallGroup.InstanceObjects.Add(sceObject);
+                        floorGroup.InstanceObjects.Add(sceObject);
                         count++;
                     }
                     #endregion
@@ -659,8 +658,8 @@ namespace AdventureRPG
         
 
         /// <summary>
-        /// Ceiling pieces are placed at Y −1, the same height as the floor pieces, with the same
-        /// offset.
+        /// Ceiling pieces are placed at Y 3, the height of the roof pieces BuildFloors adds, with
+        /// the same offset.
         /// </summary>
         private void BuildCeiings(int[,] dungeonTiles, Vector3 offSet)
         {
@@ -677,7 +676,7 @@ namespace AdventureRPG
                         if (dungeonTiles[x, y] == (int)DunGen.DunGen.Tiles.Floor)
                         {
 
-                            Vector3 pos = new Vector3(x * cubeSize, -1, y * cubeSize) + offSet;
+                            Vector3 pos = new Vector3(x * cubeSize, 3, y * cubeSize) + offSet;
 
                             SceneObject sceObject = new SceneObject("floorPiece", roofModel, pos);
                             sceObject.InstanceTransforms = Matrix.CreateTranslation(sceObject.Position);

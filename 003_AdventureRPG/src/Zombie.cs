@@ -331,7 +331,7 @@ namespace AdventureRPG
                 }
 			}
 
-			if (Vector3.Distance(Position, player.Position) > 15)
+			if (isChasing && Vector3.Distance(Position, player.Position) > 15)
 			{
 				isChasing = false;
                 resetZombieAnimation();

@@ -226,6 +226,14 @@ namespace Game.Tests
                 Fixture.Frames(5);
                 Assert.False(zombie.IsChasing);
 
+                // A chaser comes on from afar with its clip running.
+                zombie.Type = 2;
+                Fixture.Frames(1);
+                TimeSpan clipTime = zombie.AnimationPlayer.CurrentTime;
+                Fixture.Frames(1);
+                Assert.NotEqual(clipTime, zombie.AnimationPlayer.CurrentTime);
+                zombie.Type = 0;
+
                 zombie.Position = Player.Position + new Vector3(4, 0, 0);
                 float distance = Vector3.Distance(zombie.Position, Player.Position);
                 Fixture.Frames(2);
@@ -436,6 +444,31 @@ namespace Game.Tests
                 Assert.Equal(-1, BuildingIndex);
                 Assert.Equal(0, Game.buildingsCleared);
                 Assert.InRange(Player.Position.Z, -9, -7);
+            });
+        }
+
+        [Fact]
+        public void ALevelFromItsOwnTileMapKeepsObjectsOffTheLaddersAndTheIntroLevelKeepsItsWalls()
+        {
+            Run(() =>
+            {
+                // One level in about thirty put an object beside a ladder picked after it.
+                for (int n = 0; n < 300; n++)
+                {
+                    Level level = new Level(4, 20, 3, Game.GraphicsDevice);
+                    Vector2[] ladders = { new Vector2(level.StartPoint.X, level.StartPoint.Z) / 2, new Vector2(level.EndPoint.X, level.EndPoint.Z) / 2 };
+                    foreach (Vector2 spot in level.ObjectPositions.Except(ladders))
+                        Assert.True(ladders.All(ladder => Vector2.Distance(spot, ladder) >= 2), spot + " beside a ladder");
+                }
+
+                Level intro = new Level(4, 20, 3, Game.Content.Load<Model>(@"Models\BrickCube1"), Game.Content.Load<Model>(@"Models\FloorFlat"),
+                    Game.Content.Load<Model>(@"Models\BlockDoor"), Game.GraphicsDevice);
+                intro.Dungeon = new DunGen.DunGen(17, 6, 7, 2, 7, 2, 1);
+                intro.Dungeon.GenerateDungeon();
+                int[,] map = intro.Dungeon.GetTileMap();
+                intro.CreateIntro3DLevel(map);
+                Assert.Equal(map.Cast<int>().Count(t => t == DunGen.DunGen.WALL), intro.WallGroup.InstanceObjects.Count);
+                Assert.Equal(map.Cast<int>().Count(t => t == DunGen.DunGen.FLOOR), intro.FloorGroup.InstanceObjects.Count);
             });
         }
 
