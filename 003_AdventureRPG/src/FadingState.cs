@@ -135,9 +135,9 @@ namespace AdventureRPG
         /// <param name="gameTime">game time</param>
         public override void Draw(GameTime gameTime)
         {
-            Vector4 vectorColor = color.ToVector4();
-            // Alpha comes straight from fadeAmount, so Color sets the hue while the fade texture
-            // stays pure white.
+            // Premultiplied: the hue is scaled by fadeAmount and alpha comes straight from it, so
+            // Color sets the hue while the fade texture stays pure white.
+            Vector4 vectorColor = color.ToVector4() * fadeAmount;
             vectorColor.W = fadeAmount;
 
             Vector2 origin = new Vector2(

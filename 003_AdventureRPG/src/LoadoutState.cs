@@ -506,8 +506,8 @@ namespace AdventureRPG {
         // Draws a model with adjusted transforms (world origin, lookat, up, and etc.)
         private void DrawObject(Model model, ref Matrix world, Matrix projection, Matrix view)
         {
-            // Absolute bone transforms are copied out, but each mesh is given only the world
-            // matrix, not its own bone transform.
+            // Absolute bone transforms are copied out so each mesh sits at its own bone within the
+            // world matrix.
             Matrix[] transforms = new Matrix[model.Bones.Count];
             model.CopyAbsoluteBoneTransformsTo(transforms);
             foreach (ModelMesh mesh in model.Meshes)
@@ -527,7 +527,7 @@ namespace AdventureRPG {
                     basicEffect.AmbientLightColor = new Vector3(0.8f, 0.8f, 0.8f);
                     basicEffect.EmissiveColor = new Vector3(0.7f, 0.7f, 0.7f);
 
-                    basicEffect.World = world;
+                    basicEffect.World = transforms[mesh.ParentBone.Index] * world;
                     basicEffect.Projection = projection;
                     basicEffect.View = view;
                 }

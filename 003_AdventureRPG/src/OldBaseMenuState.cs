@@ -67,7 +67,7 @@ namespace AdventureRPG {
                 // Wrap upward to the last visible row. With 5 entries and maxEntry 2, this gives
                 // 2.
                 if (selected < 0) {
-                    selected = Math.Min(Entries.Length, maxEntry);
+                    selected = Math.Min(Entries.Length - 1, maxEntry);
                 }
                 // Wrap downward past the last visible row. With 5 entries and maxEntry 2, reaching
                 // 3 resets to 0.

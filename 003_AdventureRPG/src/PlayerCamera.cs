@@ -38,6 +38,8 @@ namespace AdventureRPG
         float spinRate, weaponAngle;
 
         public float fieldValue;
+        // Whether the last aim was through the scope, so zooming out widens from its angle.
+        bool scoped;
 
         public int InvertYAxis
         {
@@ -98,6 +100,7 @@ namespace AdventureRPG
 
             if (ironSights || scopeView)
             {
+                scoped = scopeView;
                 // Zoom advances 0.1 per Update, so going from 1 to 0 takes about ten frames; steps
                 // can overshoot the ends slightly.
                 if (fieldValue > 0f)
@@ -111,7 +114,7 @@ namespace AdventureRPG
             }
 
             float tempFieldOfView = 45f;
-            if (ironSights)
+            if (!scoped)
             {
                 // Iron sights zoom down to 30 degrees (PiOver4 / 1.5); the scope goes further, to
                 // 18 degrees (PiOver4 / 2.5).

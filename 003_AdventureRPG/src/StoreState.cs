@@ -100,8 +100,8 @@ namespace AdventureRPG {
             int Yval = 200;
             for (int i = 0; i < OurGame.PlayingState.Ammo.Length; i++) {                
                 OurGame.SpriteBatch.DrawString(OurGame.shlopFont, OurGame.PlayingState.Ammo[i]+"", new Vector2(100, Yval), Color.White);
-                // The step grows with i, so rows land at y 200, 200, 243 and 329.
-                Yval += i * 43;
+                // One 43 px line per row: y 200, 243, 286 and on.
+                Yval += 43;
             }
         }
 
