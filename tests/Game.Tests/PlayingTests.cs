@@ -95,6 +95,21 @@ namespace Game.Tests
             return target;
         }
 
+        /// <summary>The centre of the head sphere that Player's shots test (bone 13, lifted 0.05).</summary>
+        static Vector3 Head(Zombie zombie)
+        {
+            return zombie.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0, 0.05f, 0);
+        }
+
+        /// <summary>Turns the camera to look at the target; returns that direction.</summary>
+        Vector3 LookAt(Vector3 target)
+        {
+            Vector3 aim = Vector3.Normalize(target - Player.Camera.Position);
+            Player.Camera.cameraPitch = MathHelper.ToDegrees((float)Math.Asin(aim.Y));
+            Player.Camera.cameraYaw = MathHelper.ToDegrees((float)Math.Atan2(-aim.X, -aim.Z));
+            return aim;
+        }
+
         [Fact]
         public void PlayStartsANewGameInTheCityWithTheOpeningCutScene()
         {
@@ -268,10 +283,7 @@ namespace Game.Tests
 
                 // Aimed over the body box at the head.
                 Fixture.Frames(1);
-                Vector3 head = zombie.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0, 0.05f, 0);
-                Vector3 aim = Vector3.Normalize(head - Player.Camera.Position);
-                Player.Camera.cameraPitch = MathHelper.ToDegrees((float)Math.Asin(aim.Y));
-                Player.Camera.cameraYaw = MathHelper.ToDegrees((float)Math.Atan2(-aim.X, -aim.Z));
+                LookAt(Head(zombie));
                 Fixture.Press(Keys.F);
                 Assert.Equal(300, Game.PlayingState.Score);
                 Assert.Equal(50 - revolver.Damage - revolver.HeadShotDamage, zombie.Health);
@@ -297,14 +309,11 @@ namespace Game.Tests
 
                 // Looking down on the head from beyond it, the ray goes on into the body box.
                 Vector3 eye = Player.Position;
-                Vector3 head = zombie.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0, 0.05f, 0);
+                Vector3 head = Head(zombie);
                 Vector3 beyond = head - (zombie.BoundBox.Min + zombie.BoundBox.Max) / 2;
                 beyond.Y = 0;
                 StandAt(head + 2 * Vector3.Normalize(beyond) + new Vector3(0, 2, 0));
-                Vector3 aim = Vector3.Normalize(head - Player.Camera.Position);
-                Assert.True(new Ray(Player.Camera.Position, aim).Intersects(zombie.BoundBox).HasValue);
-                Player.Camera.cameraPitch = MathHelper.ToDegrees((float)Math.Asin(aim.Y));
-                Player.Camera.cameraYaw = MathHelper.ToDegrees((float)Math.Atan2(-aim.X, -aim.Z));
+                Assert.True(new Ray(Player.Camera.Position, LookAt(head)).Intersects(zombie.BoundBox).HasValue);
                 Fixture.Press(Keys.F);
                 Assert.Equal(200, Game.PlayingState.Score);
                 Assert.Equal(1000 - Weapons[0].HeadShotDamage, zombie.Health);
