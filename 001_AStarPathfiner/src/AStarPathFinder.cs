@@ -54,9 +54,9 @@ namespace AStarPathfiner
         /// <summary>
         /// Takes a start points and find the shortest path to the end points
         /// </summary>
-        /// <param name="val">This is used to determine if the returned path should be smoothed or not</param>
+        /// <param name="smooth">This is used to determine if the returned path should be smoothed or not</param>
         /// <returns>Returns a list of points know as the path</returns>
-        public List<Vector2> AStar(bool val)
+        public List<Vector2> AStar(bool smooth)
         {
             int x = (int)startPoint.X;
             int y = (int)startPoint.Y;
@@ -158,8 +158,8 @@ namespace AStarPathfiner
             }
             // since we went from finish to start... reverse it!
             path.Reverse();
-            // val chooses between the raw grid path and the smoothed float path.
-            if (val)
+            // smooth chooses between the raw grid path and the smoothed float path.
+            if (smooth)
                 return smoothPath(path);
             else
                 return path;
@@ -304,14 +304,14 @@ namespace AStarPathfiner
 
         private PathNode smallestCost(List<PathNode> list)
         {
-            int val = 0;
+            int minIndex = 0;
             
             for (int i = 0; i < list.Count - 1; i++)
             {
-                if (list[val].Score >= list[i].Score)
-                    val = i;
+                if (list[minIndex].Score >= list[i].Score)
+                    minIndex = i;
             }
-            return list[val];
+            return list[minIndex];
         }
 
         /// <summary>

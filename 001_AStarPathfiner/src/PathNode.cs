@@ -121,7 +121,7 @@ namespace AStarPathfiner
             costFromStart = parent.CostFromStart + 1;
         }
 
-        public void SetHeuristic(Vector2 sP)
+        public void SetHeuristic(Vector2 endPoint)
         {
             heuristic = 1;
         }

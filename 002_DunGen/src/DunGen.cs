@@ -57,20 +57,20 @@ namespace DunGen {
         /// <summary>
         /// DunGen Constructor.  
         /// </summary>
-       public DunGen(int w, int h, int rw, int rh, int rW, int rH, int rms) {
+       public DunGen(int w, int h, int minRoomW, int minRoomH, int maxRoomW, int maxRoomH, int roomCount) {
             rand = new Random();
             testVar = "Hello Dungen World";
             width = w;
             height = h;
-            minRoomWidth = rw;
-            minRoomHeight = rh;
-            maxRoomWidth = rW;
-            maxRoomHeight = rH;
+            minRoomWidth = minRoomW;
+            minRoomHeight = minRoomH;
+            maxRoomWidth = maxRoomW;
+            maxRoomHeight = maxRoomH;
             // The map is indexed [row, column], so the height comes first.
             tileMap = new int[h, w];
-            setAlltoFloor();
+            setAllToWall();
             rooms = new List<Room>();
-            numRooms = rms;
+            numRooms = roomCount;
         }
         /// <summary>
         /// The input is read in row-major order and must hold at least width * height entries. For
@@ -122,7 +122,7 @@ namespace DunGen {
         }
         public void clearDungen(){
             //for testing purposes only
-            setAlltoFloor();
+            setAllToWall();
             rooms.Clear();
         }
         public void setBlock(int row, int col, int value){
@@ -146,7 +146,7 @@ namespace DunGen {
         /// <summary>
         /// Private member declaration region.
         /// </summary>
-        private void setAlltoFloor(){
+        private void setAllToWall(){
             for (int i=0; i<height; i++){
                 for(int j=0; j<width; j++){
                     tileMap[i,j] = DunGen.WALL;
@@ -247,12 +247,12 @@ namespace DunGen {
             // size.
             int rounds = 0;
             Room rm;             
-            int width2, height2;
+            int roomWidth, roomHeight;
             int locX, locY;
             bool valid = false;
             do {
-                width2 = rand.Next(minRoomWidth, maxRoomWidth + 1);
-                height2 = rand.Next(minRoomHeight, maxRoomHeight + 1);
+                roomWidth = rand.Next(minRoomWidth, maxRoomWidth + 1);
+                roomHeight = rand.Next(minRoomHeight, maxRoomHeight + 1);
                 
                 bool validLocation = false;
                 do {
@@ -262,16 +262,16 @@ namespace DunGen {
                     if (rounds > 100) {
                         return null;
                     }
-                    // Random.Next throws when this.width - width2 is below 2, so the maximum room
+                    // Random.Next throws when this.width - roomWidth is below 2, so the maximum room
                     // size must leave that much space. The upper bound is exclusive: with width 40
-                    // and width2 6, locX is 2 to 33. The check below then rejects 33, because 33 +
+                    // and roomWidth 6, locX is 2 to 33. The check below then rejects 33, because 33 +
                     // 6 is not below 39.
-                    locX = rand.Next(2, this.width - width2);
-                    locY = rand.Next(2, this.height - height2);
+                    locX = rand.Next(2, this.width - roomWidth);
+                    locY = rand.Next(2, this.height - roomHeight);
                     // Location is (column, row), while size is (height, width). Room.Width and
                     // Room.Height read these swapped components.
-                    rm = new Room(new Vector2(locX, locY), new Vector2(height2, width2));
-                    validLocation = locX + width2 < this.width - 1 && locY + height2 < this.height - 1;
+                    rm = new Room(new Vector2(locX, locY), new Vector2(roomHeight, roomWidth));
+                    validLocation = locX + roomWidth < this.width - 1 && locY + roomHeight < this.height - 1;
                     // Touching or overlapping the padded bounds of an already accepted room
                     // rejects the spot.
                     validLocation = validLocation && !rm.intersectsAnother(rooms);
@@ -363,7 +363,7 @@ namespace DunGen {
                     }
                     // if number of surrounding tiles equal 8 then there is a massive block.  
                     // this block is added to the loc2Fill List.
-                    if (counter == 8) {
+                    if (counter == dirs.Length) {
                         loc2Fill.Add(new Vector2(row, col)); 
                     }
                 }
