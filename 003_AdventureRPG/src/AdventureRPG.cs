@@ -96,9 +96,9 @@ namespace AdventureRPG
         /// </summary>
         public void killAllVibration()
         {
-            for (PlayerIndex temp = (PlayerIndex)0; (int)temp < 4; temp++)
+            for (PlayerIndex playerIndex = PlayerIndex.One; (int)playerIndex < 4; playerIndex++)
             {
-                GamePad.SetVibration(temp, 0, 0);
+                GamePad.SetVibration(playerIndex, 0, 0);
             }
 
         }

@@ -433,17 +433,17 @@ namespace AdventureRPG
             }
             // A fixed step of 0.1 per frame, not real elapsed time, so movement speed follows the
             // frame rate.
-            float secondsPassed = 0.1F;
+            float moveStep = 0.1F;
             // A 0.3 dead zone per axis. For example, a stick at (0.2, 0.9) moves only along Z, by
             // 0.09 before rotation.
             if (Math.Abs(leftStick.X) > 0.3f)
             {
-                direction.X += secondsPassed * leftStick.X;
+                direction.X += moveStep * leftStick.X;
             }
             if (Math.Abs(leftStick.Y) > 0.3f)
             {
                 // Stick Y is negated because pushing up should move forward, which is -Z in XNA.
-                direction.Z += -secondsPassed * leftStick.Y;
+                direction.Z += -moveStep * leftStick.Y;
             }
 
             Matrix yawRotation;
@@ -653,7 +653,7 @@ namespace AdventureRPG
         }
 
 
-        public void FireWeapon(Zombie[] smileys, List<BoundingBox> levBoxes, Weapon[] weapons, PacketWriter packetWriter, bool isHost, byte packetType)
+        public void FireWeapon(Zombie[] zombies, List<BoundingBox> levBoxes, Weapon[] weapons, PacketWriter packetWriter, bool isHost, byte packetType)
         {
             // Shotgun spread is given along Z; ProcessShot turns it to the view's sideways axis.
             Vector3[] offsets = new Vector3[5];
@@ -668,12 +668,12 @@ namespace AdventureRPG
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    gotOne |= ProcessShot(offsets, i, smileys, levBoxes, weapons, packetWriter, isHost, packetType);
+                    gotOne |= ProcessShot(offsets, i, zombies, levBoxes, weapons, packetWriter, isHost, packetType);
                 }
             }
             else
             {
-                gotOne = ProcessShot(offsets, 0, smileys, levBoxes, weapons, packetWriter, isHost, packetType);
+                gotOne = ProcessShot(offsets, 0, zombies, levBoxes, weapons, packetWriter, isHost, packetType);
             }
 
             if (gotOne) ourGame.sound.Play("ZombieYells");
@@ -685,7 +685,7 @@ namespace AdventureRPG
         /// type, the zombie ID and the head-shot flag for the host to apply. Both sides add score
         /// locally.
         /// </summary>
-        private bool ProcessShot(Vector3[] spread, int i, Zombie[] smileys, List<BoundingBox> levBoxes, Weapon[] weapons, PacketWriter packetWriter, bool isHost, byte packetType)
+        private bool ProcessShot(Vector3[] spread, int i, Zombie[] zombies, List<BoundingBox> levBoxes, Weapon[] weapons, PacketWriter packetWriter, bool isHost, byte packetType)
         {
             bool gotOne = false;
             // First we test the level rings and cake
@@ -704,36 +704,36 @@ namespace AdventureRPG
             // Now we test the Zombies
             Nullable<float> closestZombieHit = 3000;
             Zombie closestZombie = null;
-            foreach (Zombie smiley in smileys)
+            foreach (Zombie zombie in zombies)
             {
-                smiley.HeadShot = false;
-                smiley.BoundSphereCenter = smiley.Position + new Vector3(0, 2, 0);
-                smiley.BoundSphereRadius = 0.4F;
-                Nullable<float> hitB = ray.Intersects(smiley.BoundBox);
+                zombie.HeadShot = false;
+                zombie.BoundSphereCenter = zombie.Position + new Vector3(0, 2, 0);
+                zombie.BoundSphereRadius = 0.4F;
+                Nullable<float> hitB = ray.Intersects(zombie.BoundBox);
                 // Bone 13 of the zombie's world transforms gives the head centre. The head sphere
                 // is 0.07 in radius, lifted 0.05 up.
-                Vector3 headPos = smiley.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0, 0.05F, 0);     // 13 is the bone for the head.  We're out to make a sphere arround the spine
+                Vector3 headPos = zombie.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0, 0.05F, 0);     // 13 is the bone for the head.  We're out to make a sphere arround the spine
                 Nullable<float> hitH = ray.Intersects(new BoundingSphere(headPos, 0.07F));     // (Other parameter is radius)
                 // A ray through the head sphere is a head shot, whether or not it also crosses the
                 // body box.
                 if (hitB.HasValue && hitH.HasValue)
                 {
-                    smiley.HeadShot = true;
+                    zombie.HeadShot = true;
                     hitB = Math.Min((float)hitB, (float)hitH);     // both scalars, pick the closest
                 }
                 else if (hitB.HasValue)
                     hitB = hitB; // we hit the body
                 else if (hitH.HasValue)
                 {
-                    smiley.HeadShot = true;     // we hit the head
+                    zombie.HeadShot = true;     // we hit the head
                     hitB = hitH;
                 }
 
                 // Dead zombies are still tested, but this check stops them from being chosen.
-                if ((smiley.IsAlive == true) && (hitB != null) && (hitB < closestZombieHit))
+                if ((zombie.IsAlive == true) && (hitB != null) && (hitB < closestZombieHit))
                 {
                     closestZombieHit = hitB;
-                    closestZombie = smiley;
+                    closestZombie = zombie;
                 }
             }
 
@@ -775,7 +775,7 @@ namespace AdventureRPG
             return gotOne;
         }
 
-        public void FireWeapon(Zombie[] smileys, List<BoundingBox> levBoxes, Weapon[] weapons, List<BloodSplatter> splatParts, DPSF.ParticleSystemManager partManager)
+        public void FireWeapon(Zombie[] zombies, List<BoundingBox> levBoxes, Weapon[] weapons, List<BloodSplatter> splatParts, DPSF.ParticleSystemManager partManager)
         {
             Vector3[] offsets = new Vector3[5];
             offsets[0] = Vector3.Zero;
@@ -789,12 +789,12 @@ namespace AdventureRPG
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    gotOne |= ProcessShot(offsets, i, smileys, levBoxes, weapons, splatParts, partManager);
+                    gotOne |= ProcessShot(offsets, i, zombies, levBoxes, weapons, splatParts, partManager);
                 }
             }
             else
             {
-                gotOne = ProcessShot(offsets, 0, smileys, levBoxes, weapons, splatParts, partManager);
+                gotOne = ProcessShot(offsets, 0, zombies, levBoxes, weapons, splatParts, partManager);
             }
 
             if (gotOne) ourGame.sound.Play("ZombieYells");
@@ -813,18 +813,18 @@ namespace AdventureRPG
 
             bool gotOne = false;
 
-            Zombie[] smileys = level.Zombies;
+            Zombie[] zombies = level.Zombies;
             List<BoundingBox> levBoxes = level.BoundingBoxes;
             if (CurrentWeapon == 3)
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    gotOne |= ProcessShot(offsets, i, smileys, levBoxes, weapons, splatParts, partManager);
+                    gotOne |= ProcessShot(offsets, i, zombies, levBoxes, weapons, splatParts, partManager);
                 }
             }
             else
             {
-                gotOne = ProcessShot(offsets, 0, smileys, levBoxes, weapons, splatParts, partManager);
+                gotOne = ProcessShot(offsets, 0, zombies, levBoxes, weapons, splatParts, partManager);
             }
 
             if (gotOne) ourGame.sound.Play("ZombieYells");
@@ -836,7 +836,7 @@ namespace AdventureRPG
         /// Local version: it also makes any live zombie within 10 units start chasing, whether or
         /// not it was hit, and it uses doubled score and throttled blood effects.
         /// </summary>
-        private bool ProcessShot(Vector3[] spread, int i, Zombie[] smileys, List<BoundingBox> levBoxes, Weapon[] weapons, List<BloodSplatter> splatParts, DPSF.ParticleSystemManager partManager)
+        private bool ProcessShot(Vector3[] spread, int i, Zombie[] zombies, List<BoundingBox> levBoxes, Weapon[] weapons, List<BloodSplatter> splatParts, DPSF.ParticleSystemManager partManager)
         {
             bool gotOne = false;
             // First we test the level rings and cake
@@ -856,40 +856,40 @@ namespace AdventureRPG
             // Now we test the Zombies
             Nullable<float> closestZombieHit = 3000;
             Zombie closestZombie = null;
-            foreach (Zombie smiley in smileys)
+            foreach (Zombie zombie in zombies)
             {
-                if (smiley.IsAlive == true)
+                if (zombie.IsAlive == true)
                 {
                     // First we make the zombie run at you if you're anywhere withing 10 meters
-                    if ((Vector3.Distance(smiley.Position, this.Position) <= 10) && (smiley.IsChasing == false))
+                    if ((Vector3.Distance(zombie.Position, this.Position) <= 10) && (zombie.IsChasing == false))
                     {
-                        smiley.IsChasing = true;
-                        smiley.AnimationPlayer.StartClip(smiley.SkinningData.AnimationClips["Run1"]);
+                        zombie.IsChasing = true;
+                        zombie.AnimationPlayer.StartClip(zombie.SkinningData.AnimationClips["Run1"]);
                     }
 
-                    smiley.HeadShot = false;
-                    smiley.BoundSphereCenter = smiley.Position + new Vector3(0,2,0);
-                    smiley.BoundSphereRadius = 0.4F;
-                    Nullable<float> hitB = ray.Intersects(smiley.BoundBox);
-                    Vector3 headPos = smiley.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0,0.05F,0);     // 13 is the bone for the head.  We're out to make a sphere arround the spine
+                    zombie.HeadShot = false;
+                    zombie.BoundSphereCenter = zombie.Position + new Vector3(0,2,0);
+                    zombie.BoundSphereRadius = 0.4F;
+                    Nullable<float> hitB = ray.Intersects(zombie.BoundBox);
+                    Vector3 headPos = zombie.AnimationPlayer.GetWorldTransforms()[13].Translation + new Vector3(0,0.05F,0);     // 13 is the bone for the head.  We're out to make a sphere arround the spine
                     Nullable<float> hitH = ray.Intersects(new BoundingSphere(headPos, 0.07F));     // (Other parameter is radius)
                     if (hitB.HasValue && hitH.HasValue)
                     {
-                        smiley.HeadShot = true;
+                        zombie.HeadShot = true;
                         hitB = Math.Min((float)hitB, (float)hitH);     // both scalars, pick the closest
                     }
                     else if (hitB.HasValue)
                         hitB = hitB; // we hit the body
                     else if (hitH.HasValue)
                     {
-                        smiley.HeadShot = true;     // we hit the head
+                        zombie.HeadShot = true;     // we hit the head
                         hitB = hitH;
                     }
 
-                    if ((smiley.IsAlive == true) && (hitB != null) && (hitB < closestZombieHit))
+                    if ((zombie.IsAlive == true) && (hitB != null) && (hitB < closestZombieHit))
                     {
                         closestZombieHit = hitB;
-                        closestZombie = smiley;
+                        closestZombie = zombie;
                     }
                 }
             }
@@ -1205,9 +1205,7 @@ namespace AdventureRPG
 
             double elapsedTime = gameTime.ElapsedGameTime.TotalSeconds;
 
-            GamePadThumbSticks ts = Input.GamePads[(int)playerIndex].ThumbSticks;
-
-            Vector2 leftStick = ts.Left;
+            Vector2 leftStick = Input.GamePads[(int)playerIndex].ThumbSticks.Left;
             Vector2 rightStick = Input.GamePads[(int)playerIndex].ThumbSticks.Right;
 
             //Input Controls

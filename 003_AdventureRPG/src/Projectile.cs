@@ -206,7 +206,7 @@ namespace AdventureRPG
         /// <returns>The face normal</returns>
         public Vector3 DetermineSide(BoundingBox box, Ray ray)
         {
-            int point = 0;
+            int nearestFace = 0;
             float min = float.MaxValue;
 
             float? intersects;
@@ -238,12 +238,12 @@ namespace AdventureRPG
                 intersects = ray.Intersects(faces[i]);
                 if (intersects != null && intersects.Value < min)
                 {
-                    min = (float)intersects.Value;
-                    point = i;
+                    min = intersects.Value;
+                    nearestFace = i;
                 }
             }
-            // If no face is hit, point stays 0 and the X-axis normal is returned.
-            return getNorm(point);
+            // If no face is hit, nearestFace stays 0 and the X-axis normal is returned.
+            return getNorm(nearestFace);
         }
 
         public Vector3 getNorm(int face)
