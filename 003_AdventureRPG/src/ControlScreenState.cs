@@ -58,7 +58,7 @@ namespace AdventureRPG
             //Locate assets in the Content dir
             GraphicsDevice tempDevice = GraphicsDevice;
 
-            controlScreenTexture = new Texture2D[2];
+            controlScreenTexture = new Texture2D[numScreens];
             controlScreenTexture[0] = Content.Load<Texture2D>("Textures\\ControlScreen");
             controlScreenTexture[1] = Content.Load<Texture2D>("Textures\\HUDInfo");
             base.LoadContent();

@@ -167,19 +167,19 @@ namespace AdventureRPG
                     break;
                 // Level banners sit centred horizontally and 100 pixels above the screen middle,
                 // e.g. a 400-wide banner on 1280x720 is drawn at (440, 260).
-                case 2:
+                case (int)FadeCodes.GoingUp:
                     OurGame.SpriteBatch.Draw(
                         goingUpTexture,
                         center + new Vector2(-goingUpTexture.Width / 2, -100),
                         Color.White);
                     break;
-                case 3:
+                case (int)FadeCodes.GoingDown:
                     OurGame.SpriteBatch.Draw(
                         goingDownTexture,
                         center + new Vector2(-goingDownTexture.Width / 2, -100),
                         Color.White);
                     break;
-                case 1:
+                case (int)FadeCodes.GotoCity:
                     OurGame.SpriteBatch.Draw(
                         toCityTexture,
                         center + new Vector2(-toCityTexture.Width / 2, -100),

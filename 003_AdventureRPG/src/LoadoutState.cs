@@ -11,7 +11,7 @@ namespace AdventureRPG {
     /// secondary slots, and buys the next locked weapon with score used as cash.
     /// </summary>
     public sealed class LoadoutState : BaseGameState, ILoadoutState {
-        private SpriteFont fontArial;
+        private SpriteFont font;
         private Weapon[] weapons;
         private int[] loadout;
         /// <summary>
@@ -37,7 +37,7 @@ namespace AdventureRPG {
         int playerCash;
 
         // Which loadout slot (0 = primary, 1 = secondary) currently has focus.
-        int weaponWithFocus;
+        int slotWithFocus;
         
         // Contains scale factors that are used for scaling the weapons up and down.
         // Row 0 is the regular Scale, row 1 is for the Console Holder display.
@@ -97,7 +97,7 @@ namespace AdventureRPG {
 
         protected override void LoadContent()
         {
-            fontArial = OurGame.shlopFont;
+            font = OurGame.shlopFont;
 
             backgroundTexture = Content.Load<Texture2D>("Textures\\LoadOutScreen");
 
@@ -111,8 +111,8 @@ namespace AdventureRPG {
         public override void Update(GameTime gameTime)
         {
             // Make certain that the displayedWeapon isn't in conflict with either weapon's slot in the loadout
-            while (displayedWeapon == loadout[weaponWithFocus] ||
-                displayedWeapon == loadout[getOtherWeapon()] )
+            while (displayedWeapon == loadout[slotWithFocus] ||
+                displayedWeapon == loadout[getOtherSlot()] )
                         {
                             displayedWeapon++;
                             if (displayedWeapon >= maxWeapon)
@@ -143,18 +143,18 @@ namespace AdventureRPG {
             // Code to toggle which weapon is being set as either primary or secondary --
             if (Input.WasPressed(OurGame.controllingPlayer, Buttons.RightShoulder, Keys.OemPeriod, out playerIndex))  // Period == '>' on QWERTY keyboard
             {
-                weaponWithFocus++;
-                if (weaponWithFocus > 1)
+                slotWithFocus++;
+                if (slotWithFocus > 1)
                 {
-                    weaponWithFocus = 0;
+                    slotWithFocus = 0;
                 }
             }
             else if (Input.WasPressed(OurGame.controllingPlayer, Buttons.LeftShoulder, Keys.OemComma, out playerIndex))  // Comma == '<' on QWERTY keyboard
             {
-                weaponWithFocus--;
-                if (weaponWithFocus < 0)
+                slotWithFocus--;
+                if (slotWithFocus < 0)
                 {
-                    weaponWithFocus = 1;
+                    slotWithFocus = 1;
                 }
             }
 
@@ -178,8 +178,8 @@ namespace AdventureRPG {
                     }
                     // Thumbstick movement counts only when it crosses the 0.1 threshold, so
                     // holding the stick moves one step.
-                    while (displayedWeapon == loadout[weaponWithFocus] ||
-                           displayedWeapon == loadout[getOtherWeapon()] );
+                    while (displayedWeapon == loadout[slotWithFocus] ||
+                           displayedWeapon == loadout[getOtherSlot()] );
 
             }
 
@@ -200,8 +200,8 @@ namespace AdventureRPG {
                 }
                     // Cycle through the weapons until one is found that isn't in EITHER player slot
                     // Prevents all possibility of double weapon situation
-                    while (displayedWeapon == loadout[weaponWithFocus] ||
-                           displayedWeapon == loadout[getOtherWeapon()] );
+                    while (displayedWeapon == loadout[slotWithFocus] ||
+                           displayedWeapon == loadout[getOtherSlot()] );
             }
 
             // Code to select which weapon to put into the loadout --
@@ -311,12 +311,12 @@ namespace AdventureRPG {
         }
 
         /// <summary>
-        /// Returns 0 or 1, opposite of whatever the weapon with focus is.
+        /// Returns 0 or 1, opposite of whatever the slot with focus is.
         /// </summary>
         /// <returns></returns>
-        private int getOtherWeapon()
+        private int getOtherSlot()
         {
-            if (weaponWithFocus == 0)
+            if (slotWithFocus == 0)
                 return 1;
 
             return 0;
@@ -334,50 +334,50 @@ namespace AdventureRPG {
 
                 // For rotating the model of the weapon that is being displayed. -----
                 Matrix transforms;
-                Vector3 cameraPosition = new Vector3(0.7f, 0.4f, -10.0f);
+                Vector3 weaponPosition = new Vector3(0.7f, 0.4f, -10.0f);
 
                 // Rotation advances one degree per drawn frame, so speed depends on frame rate;
                 // the int is converted to radians, so wrapping is harmless.
                 rotationAngle++;
 
                 // Set scale based on lookup table that was set up for easy recalibration.
-                float xratio = weaponScales[0, displayedWeapon];
+                float weaponScale = weaponScales[0, displayedWeapon];
 
                 // FULL-SIZE WEAPON AT RIGHT SIDE OF SCREEN
-                transforms = (Matrix.CreateScale(xratio) *
+                transforms = (Matrix.CreateScale(weaponScale) *
                     Matrix.CreateRotationX(MathHelper.Pi * -.5f) *
                     Matrix.CreateRotationY(
                     MathHelper.ToRadians((float)rotationAngle)) *
-                    Matrix.CreateTranslation(cameraPosition));
+                    Matrix.CreateTranslation(weaponPosition));
 
                 DrawObject(weapons[displayedWeapon].Model, ref transforms, projection, view);
 
                 // For displaying the weapons slots on the console in first person style ------
 
-                Vector3 cameraPosition2 = new Vector3(-5f, 1.2f, -10f);
+                Vector3 slotWeaponPosition = new Vector3(-5f, 1.2f, -10f);
 
                 // Set scale based on lookup table that was set up for easy recalibration.
-                xratio = weaponScales[1, loadout[0]];
+                weaponScale = weaponScales[1, loadout[0]];
 
                 // SMALL PRIMARY WEAPON ON CONSOLE AT LEFT
-                transforms = (Matrix.CreateScale(xratio) *
+                transforms = (Matrix.CreateScale(weaponScale) *
                     Matrix.CreateRotationX(MathHelper.Pi * -.5f) *
                     Matrix.CreateRotationY(MathHelper.ToRadians(-90f)) *
-                    Matrix.CreateTranslation(cameraPosition2));
+                    Matrix.CreateTranslation(slotWeaponPosition));
 
                 DrawObject(weapons[loadout[0]].Model, ref transforms, projection, view);
 
-                // Adjust camera position- for the secondary weapon
-                cameraPosition2 = new Vector3(-5f, -.2f, -10f);
+                // Adjust the position for the secondary weapon
+                slotWeaponPosition = new Vector3(-5f, -.2f, -10f);
 
                 // Set scale based on lookup table that was set up for easy recalibration.
-                xratio = weaponScales[1, loadout[1]];
+                weaponScale = weaponScales[1, loadout[1]];
 
                 // SMALL SECONDARY WEAPON ON CONSOLE AT LEFT
-                transforms = (Matrix.CreateScale(xratio) *
+                transforms = (Matrix.CreateScale(weaponScale) *
                     Matrix.CreateRotationX(MathHelper.Pi * -.5f) *
                     Matrix.CreateRotationY(MathHelper.ToRadians(-90f)) *
-                    Matrix.CreateTranslation(cameraPosition2));
+                    Matrix.CreateTranslation(slotWeaponPosition));
 
                 DrawObject(weapons[loadout[1]].Model, ref transforms, projection, view);
 
@@ -388,48 +388,48 @@ namespace AdventureRPG {
 
                 // Label the console's weapon slots
 
-                OurGame.SpriteBatch.DrawString(fontArial, weaponTypeText[0] + ": ",
+                OurGame.SpriteBatch.DrawString(font, weaponTypeText[0] + ": ",
 
                                         new Vector2(98, 148), Color.Black);
                 // Each label is drawn twice: black offset by (-2,-2) as a drop shadow, then
                 // coloured on top.
-                OurGame.SpriteBatch.DrawString(fontArial, weapons[loadout[0]].Name,
-                                    new Vector2(98 + fontArial.MeasureString(weaponTypeText[0] + ": ").X, 148), Color.Black);
+                OurGame.SpriteBatch.DrawString(font, weapons[loadout[0]].Name,
+                                    new Vector2(98 + font.MeasureString(weaponTypeText[0] + ": ").X, 148), Color.Black);
                 
-                OurGame.SpriteBatch.DrawString(fontArial, 
+                OurGame.SpriteBatch.DrawString(font, 
 
                                         weaponTypeText[0] + ": ",
 
                                         new Vector2(100, 150), Color.Green);
-                OurGame.SpriteBatch.DrawString(fontArial, weapons[loadout[0]].Name,
-                                    new Vector2(100 + fontArial.MeasureString(weaponTypeText[0] + ": ").X, 150), Color.Yellow);
+                OurGame.SpriteBatch.DrawString(font, weapons[loadout[0]].Name,
+                                    new Vector2(100 + font.MeasureString(weaponTypeText[0] + ": ").X, 150), Color.Yellow);
 
 
                 // Secondary
-                OurGame.SpriteBatch.DrawString(fontArial, 
+                OurGame.SpriteBatch.DrawString(font, 
 
                                         weaponTypeText[1] + ": ",
                                         
                                         new Vector2(98, 298), Color.Black);
-                OurGame.SpriteBatch.DrawString(fontArial, weapons[loadout[1]].Name,
-                                    new Vector2(98 + fontArial.MeasureString(weaponTypeText[1] + ": ").X, 298), Color.Black);
+                OurGame.SpriteBatch.DrawString(font, weapons[loadout[1]].Name,
+                                    new Vector2(98 + font.MeasureString(weaponTypeText[1] + ": ").X, 298), Color.Black);
                 
-                OurGame.SpriteBatch.DrawString(fontArial, 
+                OurGame.SpriteBatch.DrawString(font, 
                                         
                                         weaponTypeText[1] + ": ",
                                         
                                         new Vector2(100, 300), Color.Green);
-                OurGame.SpriteBatch.DrawString(fontArial, weapons[loadout[1]].Name,
-                                    new Vector2(100 + fontArial.MeasureString(weaponTypeText[1] + ": ").X, 300), Color.Yellow);
+                OurGame.SpriteBatch.DrawString(font, weapons[loadout[1]].Name,
+                                    new Vector2(100 + font.MeasureString(weaponTypeText[1] + ": ").X, 300), Color.Yellow);
 
                 // Players Cash
-                OurGame.SpriteBatch.DrawString(fontArial, "Player's current Cash: ",
+                OurGame.SpriteBatch.DrawString(font, "Player's current Cash: ",
                                         new Vector2(98, 488), Color.Black);
-                OurGame.SpriteBatch.DrawString(fontArial, "$" + OurGame.PlayingState.Score,
+                OurGame.SpriteBatch.DrawString(font, "$" + OurGame.PlayingState.Score,
                                         new Vector2(223, 528), Color.Black);
-                OurGame.SpriteBatch.DrawString(fontArial, "Player's current Cash: ",
+                OurGame.SpriteBatch.DrawString(font, "Player's current Cash: ",
                                         new Vector2(100, 490), Color.Green);
-                OurGame.SpriteBatch.DrawString(fontArial, "$" + OurGame.PlayingState.Score,
+                OurGame.SpriteBatch.DrawString(font, "$" + OurGame.PlayingState.Score,
                                         new Vector2(225, 530), Color.Yellow);
 
                 // Name of Weapon that is currently focused
@@ -442,47 +442,47 @@ namespace AdventureRPG {
                     {
                         // Changing the integer coordinate position affects the line of the text, lines get wider
                         // causing a tapered down look. Calculations ensure that the lines are the same width
-                        int yoffset = (int)OurGame.shlopFont.MeasureString("Locked.  Cost is: " +
+                        int lockedTextX = (int)OurGame.shlopFont.MeasureString("Locked.  Cost is: " +
                             weapons[displayedWeapon].WeaponCost).X;
                         // Centres the text horizontally and then shifts it 75 pixels right.
                         // Example: width 1280 and text 300 give 640 - 150 + 75 = 565.
-                        yoffset = (int)((double)GraphicsDevice.Viewport.Width / 2 - yoffset / 2d);
-                        yoffset += 75;  //a little more shifted right...
+                        lockedTextX = (int)((double)GraphicsDevice.Viewport.Width / 2 - lockedTextX / 2d);
+                        lockedTextX += 75;  //a little more shifted right...
 
                         OurGame.SpriteBatch.DrawString(OurGame.shlopFont,
                         "Locked.  Cost is: " + weapons[displayedWeapon].WeaponCost, 
-                        new Vector2(yoffset - 2, 233), Color.Green, MathHelper.ToRadians(22.5f),
+                        new Vector2(lockedTextX - 2, 233), Color.Green, MathHelper.ToRadians(22.5f),
                         Vector2.Zero, 1.0f, SpriteEffects.None, 0);
                         OurGame.SpriteBatch.DrawString(OurGame.shlopFont,
-                        "Locked.  Cost is: " + weapons[displayedWeapon].WeaponCost, new Vector2(yoffset, 235),
+                        "Locked.  Cost is: " + weapons[displayedWeapon].WeaponCost, new Vector2(lockedTextX, 235),
                         Color.Red, MathHelper.ToRadians(22.5f), Vector2.Zero, 1.0f, SpriteEffects.None, 0);
                     }
                     else
                     {
                         // Changing the integer coordinate position affects the line of the text, lines get wider
                         // causing a tapered down look. Calculations ensure that the lines are the same width
-                        int yoffset = (int)OurGame.shlopFont.MeasureString("Locked in Trial Mode").X;
-                        yoffset = (int)((double)GraphicsDevice.Viewport.Width / 2 - yoffset / 2d);
-                        yoffset += 75;  //a little more shifted right...
+                        int lockedTextX = (int)OurGame.shlopFont.MeasureString("Locked in Trial Mode").X;
+                        lockedTextX = (int)((double)GraphicsDevice.Viewport.Width / 2 - lockedTextX / 2d);
+                        lockedTextX += 75;  //a little more shifted right...
 
                         OurGame.SpriteBatch.DrawString(OurGame.shlopFont,
-                        "Locked in Trial Mode", new Vector2(yoffset - 2, 233),
+                        "Locked in Trial Mode", new Vector2(lockedTextX - 2, 233),
                         Color.Green, MathHelper.ToRadians(22.5f), Vector2.Zero,
                         1.0f, SpriteEffects.None, 0);
                         OurGame.SpriteBatch.DrawString(OurGame.shlopFont,
-                        "Locked in Trial Mode", new Vector2(yoffset, 235),
+                        "Locked in Trial Mode", new Vector2(lockedTextX, 235),
                         Color.Red, MathHelper.ToRadians(22.5f), Vector2.Zero, 1.0f, SpriteEffects.None, 0);
                     }
                 }
 
                 //Label the huge version of the weapon on screen (directly in front of the console)
-                int xoffset = (int)fontArial.MeasureString(weapons[displayedWeapon].Name).X;
+                int xoffset = (int)font.MeasureString(weapons[displayedWeapon].Name).X;
                 xoffset = (int)((double)GraphicsDevice.Viewport.Width / 2 - (int)((float)xoffset / 2));
 
-                OurGame.SpriteBatch.DrawString(fontArial,
+                OurGame.SpriteBatch.DrawString(font,
                 weapons[displayedWeapon].Name,
                 new Vector2(xoffset + 48, 388), Color.Black);
-                OurGame.SpriteBatch.DrawString(fontArial,
+                OurGame.SpriteBatch.DrawString(font,
                 weapons[displayedWeapon].Name,
                 new Vector2(xoffset + 50, 390), Color.Green);
 

@@ -41,8 +41,8 @@ namespace AdventureRPG {
         protected Point menuSize = new Point(1280, 720);
 
         public string[] Entries;
-        public int[] Entries2;
-        public int[] Entries3;
+        public int[] EntryCounts;
+        public int[] EntryPrices;
         public int maxEntry = 0;
         public OldBaseMenuState(Game game) : base(game) { }
 
@@ -106,33 +106,33 @@ namespace AdventureRPG {
             OurGame.SpriteBatch.Begin();            
             // Gamertag rows start at y 100 and are 30 px apart. Gamers without a Player tag still
             // take up a row.
-            int count = 100;
+            int gamerRowY = 100;
             if (OurGame.networkSession != null) {
                 OurGame.SpriteBatch.DrawString(OurGame.shlopFont, OurGame.networkSession.AllGamers.ToString(), new Vector2(100, 70), Color.Red);
                 foreach (NetworkGamer gamer in OurGame.networkSession.AllGamers) {
                     Player player = gamer.Tag as Player;
                     if (player != null)
-                        OurGame.SpriteBatch.DrawString(OurGame.shlopFont, gamer.Gamertag, new Vector2(100, count), Color.Yellow);
-                    count += 30;
+                        OurGame.SpriteBatch.DrawString(OurGame.shlopFont, gamer.Gamertag, new Vector2(100, gamerRowY), Color.Yellow);
+                    gamerRowY += 30;
                 }
             }               
                     
 
             // Draw each menu entry in turn.
             if (Entries != null) {                
-                // Only rows up to maxEntry are drawn. Entries2 and Entries3 must be at least as
+                // Only rows up to maxEntry are drawn. EntryCounts and EntryPrices must be at least as
                 // long as the rows drawn, or indexing throws.
                 for (int i = 0; i < Math.Min(Entries.Length, maxEntry+1); i++) {                    
-                    // Three columns share one row: the name at +10, the Entries2 value at +250 and
+                    // Three columns share one row: the name at +10, the count at +250 and
                     // the price at -100.
                     Vector2 pos = bottomPosition + new Vector2(10, 0);              
                     DrawMenuItem(gameTime, ref pos, i, Entries[i], Color.Green);
 
                     pos = bottomPosition + new Vector2(250, 0);                                        
-                    DrawMenuItem(gameTime, ref pos, i, Entries2[i].ToString(), Color.Yellow);
+                    DrawMenuItem(gameTime, ref pos, i, EntryCounts[i].ToString(), Color.Yellow);
 
                     pos = bottomPosition + new Vector2(-100, 0);
-                    DrawMenuItem(gameTime, ref pos, i, "$ " + Entries3[i].ToString(), Color.Yellow);
+                    DrawMenuItem(gameTime, ref pos, i, "$ " + EntryPrices[i].ToString(), Color.Yellow);
 
                     bottomPosition.Y += OurGame.shlopFont.LineSpacing;
                 }

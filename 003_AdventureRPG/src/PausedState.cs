@@ -33,7 +33,7 @@ namespace AdventureRPG
             "Exit"
         };
 
-        private int scaleValue = 0;
+        private int pulseAngle = 0;
         private int selected = 0;
         private Texture2D texture;
         GamePadState currentGamePadState, previousGamePadState;
@@ -82,10 +82,10 @@ namespace AdventureRPG
                         MessageBoxIcon.Alert,
                         delegate(IAsyncResult result)
                         {
-                            int? nullable = Guide.EndShowMessageBox(result);
+                            int? chosenButton = Guide.EndShowMessageBox(result);
                             // There is no value when the box is dismissed without a choice. Only
                             // button 0, "Exit", leaves the game; "Return" does nothing.
-                            if (nullable.HasValue && nullable.Value == 0)
+                            if (chosenButton.HasValue && chosenButton.Value == 0)
                             {
                                 OurGame.sound.StopAll();
                                 GameManager.ChangeState(OurGame.StartMenuState.Value, PlayerIndexInControl);
@@ -184,39 +184,38 @@ namespace AdventureRPG
             // Centered on the size of the first entry, then shifted up and left. The title sits
             // 150 pixels higher and 100 further left.
             Vector2 position = (viewportSize - textSize) / 2;
-            Vector2 position2 = position;
-            position2.X += -180;
-            position2.Y += -230;
+            Vector2 titlePosition = position;
+            titlePosition.X += -180;
+            titlePosition.Y += -230;
             position.X += -80;
             position.Y += -80;
             // Grows by 10 degrees per draw, so the highlight pulses between 1.05 and 1.45 once
             // every 36 draws.
-            float selectedScale = (float)(1.25 + (0.2000000029802322 * Math.Sin(MathHelper.ToRadians((float)(this.scaleValue += 10)))));
+            float selectedScale = (float)(1.25 + (0.2f * Math.Sin(MathHelper.ToRadians(this.pulseAngle += 10))));
 
             OurGame.SpriteBatch.Begin();
             OurGame.SpriteBatch.Draw(this.texture, Vector2.Zero, Color.White);
-            OurGame.SpriteBatch.DrawString(OurGame.bigShlopFont, "pause menu", position2, Color.White);
+            OurGame.SpriteBatch.DrawString(OurGame.bigShlopFont, "pause menu", titlePosition, Color.White);
 
-            var menuSelectionsLength = menuSelections.Length;
-            for (var i = 0; i < menuSelectionsLength; i++)
+            for (var i = 0; i < menuSelections.Length; i++)
             {
                 float scale;
                 Color color;
-                float r;
+                float layerDepth;
                 if (i == this.selected)
                 {
                     scale = selectedScale;
                     color = Color.Yellow;
-                    r = 1;
+                    layerDepth = 1;
                 }
                 else
                 {
                     scale = 1;
                     color = Color.Red;
-                    r = 0;
+                    layerDepth = 0;
                 }                
 
-                OurGame.SpriteBatch.DrawString(OurGame.shlopFont, this.menuSelections[i], position, color, 0f, Vector2.Zero, scale, SpriteEffects.None, r);
+                OurGame.SpriteBatch.DrawString(OurGame.shlopFont, this.menuSelections[i], position, color, 0f, Vector2.Zero, scale, SpriteEffects.None, layerDepth);
                 // Entries are drawn 40 pixels apart.
                 position.Y += 40;
             }

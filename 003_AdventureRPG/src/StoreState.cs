@@ -29,8 +29,8 @@ namespace AdventureRPG {
         /// least five items.
         /// </summary>
         string[] entries = new string[] { "", "", "", "", "" };
-        int[] entries2 = new int[5];
-        int[] entries3 = new int[5];
+        int[] ammoCounts = new int[5];
+        int[] clipCosts = new int[5];
 
         /// <summary>
         /// Registers itself as the IStoreState service, so only one instance can be added to the
@@ -39,8 +39,8 @@ namespace AdventureRPG {
         public StoreState(Game game) : base(game) {
             game.Services.AddService(typeof(IStoreState), this);
             Entries = entries;
-            Entries2 = entries2;
-            Entries3 = entries3;
+            EntryCounts = ammoCounts;
+            EntryPrices = clipCosts;
         }
 
         protected override void LoadContent() {
@@ -57,8 +57,8 @@ namespace AdventureRPG {
         public override void Update(GameTime gameTime) {
             for (int i = 0; i < entries.Length; i++) {
                 entries[i] = weapons[i].Name;
-                entries2[i] = OurGame.PlayingState.Ammo[i];
-                entries3[i] = weapons[i].ClipCost;
+                ammoCounts[i] = OurGame.PlayingState.Ammo[i];
+                clipCosts[i] = weapons[i].ClipCost;
             }
             // maxEntry limits both cursor wrapping and the rows drawn by the base class.
             maxEntry = maxUnlockedWeapon;
