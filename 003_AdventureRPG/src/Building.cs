@@ -7,7 +7,6 @@ using DunGen;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using SkinnedModel;
-using ArrayMapInt32 = int[,];
 
 namespace AdventureRPG
 {
@@ -57,9 +56,9 @@ namespace AdventureRPG
          Random rand = new Random();
          for (int i = 0; i < levels.Length; i++)
             {
-                int model = rand.Next(3);
+                int modelIndex = rand.Next(3);
                floorCreated = i;
-               levels[i] = new Level(4, 0, 3, dungeonModel[model], floorModel, doorModel, graphicsDevice);
+               levels[i] = new Level(4, 0, 3, dungeonModel[modelIndex], floorModel, doorModel, graphicsDevice);
                // Five stat rows per building: building 2, floor 3 reads row 13.
                levels[i].ZombiesForNextLevel = (int)levStats[number * 5 + i].Y;
                levels[i].Dungeon = CreateFloor();
@@ -81,10 +80,10 @@ namespace AdventureRPG
                {
                    // World position to tile: an EndPoint.X of 14 gives column 7. This runs before
                    // Create3DLevel so the exit tile is in the map that is turned into geometry.
-                   levels[i].Dungeon.setBlock((int)(levels[i].EndPoint.X / 2), (int)(levels[i].EndPoint.Z / 2), 48);
+                   levels[i].Dungeon.setBlock((int)(levels[i].EndPoint.X / 2), (int)(levels[i].EndPoint.Z / 2), DunGen.DunGen.EMPTY);
                }
                levels[i].Create3DLevel(levels[i].Dungeon.GetTileMap(), Vector3.Zero);
-               ArrayMapInt32 myMap = levels[i].Dungeon.GetTileMap();
+               int[,] myMap = levels[i].Dungeon.GetTileMap();
                levels[i].SetSceneSpheres();
 
                // Sized to the wall count first, because the copy below writes every entry and
@@ -106,17 +105,17 @@ namespace AdventureRPG
                     // cubes spanning y -0.05 to 0.45.
                     switch (sceneTemp.ObjectType)
                     {
-                        case 1:
+                        case (byte)ObjectType.Barrels:
                             levels[i].BoundingBoxes.Add(BoundingBox.CreateFromSphere(
                                 new BoundingSphere(new Vector3(sceneTemp.MapPosition.X,
                                                              0, sceneTemp.MapPosition.Y), 0.75f)));
                             break;
-                        case 2:
+                        case (byte)ObjectType.Barrel:
                             levels[i].BoundingBoxes.Add(BoundingBox.CreateFromSphere(
                                 new BoundingSphere(new Vector3(sceneTemp.MapPosition.X,
                                                              .2f, sceneTemp.MapPosition.Y), .25f)));
                             break;
-                        case 3:
+                        case (byte)ObjectType.Crate:
                             levels[i].BoundingBoxes.Add(BoundingBox.CreateFromSphere(
                                 new BoundingSphere(new Vector3(sceneTemp.MapPosition.X,
                                                              .2f, sceneTemp.MapPosition.Y), .25f)));

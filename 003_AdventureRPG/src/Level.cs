@@ -194,7 +194,7 @@ namespace AdventureRPG
             {
                 for (int ii = -1; ii <= 1; ii++)
                 {
-                    if (map[(int)spawnPoint.X + i, (int)spawnPoint.Y + ii] != 46) return true;
+                    if (map[(int)spawnPoint.X + i, (int)spawnPoint.Y + ii] != DunGen.DunGen.FLOOR) return true;
                 }
             }
             return false;
@@ -482,11 +482,9 @@ namespace AdventureRPG
         {
             boundingBoxes.Clear();
 
-            BoundingBox boundingBox = new BoundingBox();
             foreach (BoundingSphere bound in boundSpheres)
             {
-                boundingBox = BoundingBox.CreateFromSphere(bound);
-                boundingBoxes.Add(boundingBox);
+                boundingBoxes.Add(BoundingBox.CreateFromSphere(bound));
             }
         }
 

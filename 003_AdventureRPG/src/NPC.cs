@@ -56,7 +56,7 @@ namespace AdventureRPG{
         //Chooses a random direction to walk
         private Random rand;
 
-        private List<BoundingBox> theseBoxes;
+        private List<BoundingBox> otherZombieBoxes;
 
         public NPC(Model mod)
         {
@@ -65,7 +65,7 @@ namespace AdventureRPG{
             isAlive = true;
             animate = true;
 
-            theseBoxes = new List<BoundingBox>();
+            otherZombieBoxes = new List<BoundingBox>();
 
             if (model != null)
             {
@@ -113,10 +113,10 @@ namespace AdventureRPG{
         /// <value>
         /// The collision boxes of the other living enemies 
         /// </value>
-        public List<BoundingBox> TheseBoxes
+        public List<BoundingBox> OtherZombieBoxes
         {
-            get { return theseBoxes; }
-            set { theseBoxes = value; }
+            get { return otherZombieBoxes; }
+            set { otherZombieBoxes = value; }
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace AdventureRPG{
                     // This box is built from the same sphere that collisionTest places around a
                     // requested position: 0.5 below, radius 0.3. That keeps two zombies about 0.6
                     // apart.
-                    theseBoxes.Add(BoundingBox.CreateFromSphere(new BoundingSphere (z.Position + new Vector3(0, -0.5f, 0), 0.3f)));
+                    otherZombieBoxes.Add(BoundingBox.CreateFromSphere(new BoundingSphere (z.Position + new Vector3(0, -0.5f, 0), 0.3f)));
                     
                 }
             }
@@ -184,16 +184,16 @@ namespace AdventureRPG{
             this.PrevPosition = this.Position;
             objectDirection = speed * objectDirection;
 
-            Vector3 moveX = this.Position + objectDirection;
+            Vector3 newPosition = this.Position + objectDirection;
 
             //If we find a wall, pick a new direction.
-            if (collisionTest(moveX, theseBoxes, boxes))
+            if (collisionTest(newPosition, otherZombieBoxes, boxes))
             {                 
                 // The new heading is a whole number of degrees from 0 to 359. A blocked wanderer
                 // turns in place instead of sliding.
                 this.Rotation = new Vector3((MathHelper.ToRadians(rand.Next(360))),0,0);
             }
-            else if (collisionTest(moveX, player))
+            else if (collisionTest(newPosition, player))
             {
 
                 // Walls and zombies are tested first, so they take priority over turning toward
@@ -202,7 +202,7 @@ namespace AdventureRPG{
             }
             else
             {
-                this.Position = moveX;
+                this.Position = newPosition;
             }
         }
 
@@ -228,7 +228,7 @@ namespace AdventureRPG{
             Vector3 moveX = new Vector3(this.Position.X + objectDirection.X, this.Position.Y, this.Position.Z);
 
             // An axis with no movement is skipped without a collision test.
-            if (objectDirection.X != 0 && !this.collisionTest(moveX,theseBoxes, boxes))
+            if (objectDirection.X != 0 && !this.collisionTest(moveX,otherZombieBoxes, boxes))
             {
                 this.X = this.Position.X + objectDirection.X;
             }
@@ -236,7 +236,7 @@ namespace AdventureRPG{
             // This uses the already updated X, so the Z step is tested from the new position.
             Vector3 moveZ = new Vector3(this.Position.X, this.Position.Y, this.Position.Z + objectDirection.Z);
 
-            if (objectDirection.Z != 0 && !this.collisionTest(moveZ, theseBoxes, boxes))
+            if (objectDirection.Z != 0 && !this.collisionTest(moveZ, otherZombieBoxes, boxes))
             {
                 this.Z = this.Position.Z + objectDirection.Z;
             }            

@@ -91,9 +91,9 @@ namespace AdventureRPG
                 // A rejected candidate does not advance i, so the loop runs until five are placed.
                 if (bad)
                     continue;
-                Vector3 temp = new Vector3(pos.X, 0, pos.Y);
-                temp.Y = 0;
-                SceneObject sceneObject = new SceneObject("yo", "cube", temp,
+                Vector3 position = new Vector3(pos.X, 0, pos.Y);
+                position.Y = 0;
+                SceneObject sceneObject = new SceneObject("yo", "cube", position,
                             new Vector2(47.5f, -90), 5.7f);
                 instanceObjects.Add(sceneObject);
                 i++;

@@ -11,9 +11,9 @@ namespace AdventureRPG
         private float valueSum;
         private int currentPosition;
 
-        public RollingAverage(int sampleCount)
+        public RollingAverage(int bufferSize)
         {
-            sampleValues = new float[sampleCount];
+            sampleValues = new float[bufferSize];
         }
 
         public void AddValue(float newValue)

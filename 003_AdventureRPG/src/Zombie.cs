@@ -77,7 +77,7 @@ namespace AdventureRPG
 		private bool isHitting;
 		private int hitCounter;
 
-		private List<BoundingBox> theseBoxes;
+		private List<BoundingBox> otherZombieBoxes;
 
 		/// <summary>
 		/// speedMultiplier, health and chaseDistance start at 0. With a zero multiplier the zombie
@@ -90,7 +90,7 @@ namespace AdventureRPG
 			isAlive = true;
 			animate = true;
 
-			theseBoxes = new List<BoundingBox>();
+			otherZombieBoxes = new List<BoundingBox>();
 
 			if (model != null)
 			{
@@ -127,10 +127,10 @@ namespace AdventureRPG
 				Vector3.Forward, rotationMatrix));
 		}
 
-		public List<BoundingBox> TheseBoxes
+		public List<BoundingBox> OtherZombieBoxes
 		{
-			get { return theseBoxes; }
-			set { theseBoxes = value; }
+			get { return otherZombieBoxes; }
+			set { otherZombieBoxes = value; }
 		}
 
 		public void setBoundSphere(Vector3 cen, float rad)
@@ -151,7 +151,7 @@ namespace AdventureRPG
 				hitCounter -= 25;
 			}
 
-			theseBoxes.Clear();
+			otherZombieBoxes.Clear();
 
 			foreach (Zombie zomb in zombies)
 			{
@@ -161,7 +161,7 @@ namespace AdventureRPG
 				{
 					// Each other living zombie becomes a 0.3-radius sphere, 0.5 below its
 					// position, turned into a box.
-					theseBoxes.Add(BoundingBox.CreateFromSphere(new
+					otherZombieBoxes.Add(BoundingBox.CreateFromSphere(new
 						BoundingSphere(zomb.Position + new Vector3(0, -0.5f, 0), 0.3f)));
 				}
 			}
@@ -225,11 +225,11 @@ namespace AdventureRPG
 			// update.
 			if (justHitCounter <= 0)
 			{
-				if (type == 0 && !isChasing)
+				if (type == (byte)ZombieType.Shambler && !isChasing)
 				{
 					Wander(boxes, 0.008f * speedMultiplier);
 				}
-				else if (type == 1 && !isChasing)
+				else if (type == (byte)ZombieType.Walker && !isChasing)
 				{
 					Wander(boxes, 0.02f * speedMultiplier);
 				}
@@ -260,13 +260,13 @@ namespace AdventureRPG
         {
             switch (type)
             {
-                case 0:
+                case (byte)ZombieType.Shambler:
                     AnimationPlayer.StartClip(SkinningData.AnimationClips["Shamble"]);
                     break;
-                case 1:
+                case (byte)ZombieType.Walker:
                     setWalkAnimation();
                     break;
-                case 2:
+                case (byte)ZombieType.Chaser:
                     setRunAnimation();
                     break;
             }
@@ -290,7 +290,7 @@ namespace AdventureRPG
 			dirOfTravel = speed * dirOfTravel;
 
             Vector3 newPos = Position + dirOfTravel;
-			if (collisionTest(newPos, theseBoxes, boxes))
+			if (collisionTest(newPos, otherZombieBoxes, boxes))
 			{
 				// When blocked, the zombie stays put this update and picks a new whole-degree
 				// heading from 0 to 359.
@@ -316,7 +316,7 @@ namespace AdventureRPG
 			Vector3 testPos = new Vector3(Position.X + dirOfTravel.X, Position.Y, Position.Z);
 			if (dirOfTravel.X != 0)
 		    {
-                    if (!collisionTest(testPos, theseBoxes, boxes))
+                    if (!collisionTest(testPos, otherZombieBoxes, boxes))
                 {
                     X = Position.X + dirOfTravel.X;
                 }
@@ -325,7 +325,7 @@ namespace AdventureRPG
 			testPos = new Vector3(Position.X, Position.Y, Position.Z + dirOfTravel.Z);
 			if (dirOfTravel.Z != 0)
 			{
-                    if (!collisionTest(testPos, theseBoxes, boxes))
+                    if (!collisionTest(testPos, otherZombieBoxes, boxes))
                 {
                     Z = Position.Z + dirOfTravel.Z;
                 }
