@@ -46,27 +46,27 @@ namespace DPSF.ParticleSystems
         protected override void DrawSprite(DPSFParticle Particle, SpriteBatch cSpriteBatch)
         {
             // Get the current particle
-            Sprite3DBillboardParticleSystemTemplateParticle cT = (Sprite3DBillboardParticleSystemTemplateParticle)Particle;
+            Sprite3DBillboardParticleSystemTemplateParticle cParticle = (Sprite3DBillboardParticleSystemTemplateParticle)Particle;
 
             // The position of the particle
-			Vector3 v = Vector3.Transform(cT.Position, this.View);
+			Vector3 viewPosition = Vector3.Transform(cParticle.Position, this.View);
 			
 			// View-space X and Y are used directly as the sprite position. That is why
 			// SetEffectParameters uses an identity View.
-			Vector2 position = new Vector2(v.X, v.Y);
+			Vector2 position = new Vector2(viewPosition.X, viewPosition.Y);
 
 			Rectangle sourceRectangle = new Rectangle(0, 0, Texture.Width, Texture.Height);
 
 			// Width over texture width, e.g. 30 on a 64-pixel texture gives about 0.47. The
 			// negative Y flips the image, because view-space Y points up.
-			Vector2 scale = new Vector2(cT.Width / sourceRectangle.Width, -cT.Height / sourceRectangle.Height);
+			Vector2 scale = new Vector2(cParticle.Width / sourceRectangle.Width, -cParticle.Height / sourceRectangle.Height);
 
 			// Centre of the texture, so the sprite sits centred on the particle. Integer division
 			// drops the half pixel for odd sizes, e.g. 65 gives 32.
 			Vector2 origin = new Vector2(sourceRectangle.Width / 2, sourceRectangle.Height / 2);
 
 			cSpriteBatch.Draw(Texture, position, sourceRectangle,
-                    Color.White, 0.0f, origin, scale, SpriteEffects.None, v.Z);
+                    Color.White, 0.0f, origin, scale, SpriteEffects.None, viewPosition.Z);
 
         } // End of DrawSprite()
 
@@ -75,15 +75,15 @@ namespace DPSF.ParticleSystems
         /// </summary>
         protected override void SetEffectParameters()
         {
-			AlphaTestEffect basicEffect = Effect as AlphaTestEffect;
-			if (basicEffect != null)
+			AlphaTestEffect alphaTestEffect = Effect as AlphaTestEffect;
+			if (alphaTestEffect != null)
 			{
-				basicEffect.World = this.World;
+				alphaTestEffect.World = this.World;
 				// Positions are already in view space from DrawSprite. Applying the view matrix
 				// again would transform them twice.
-				basicEffect.View = Matrix.Identity;
-				basicEffect.Projection = this.Projection;
-				basicEffect.VertexColorEnabled = true;
+				alphaTestEffect.View = Matrix.Identity;
+				alphaTestEffect.Projection = this.Projection;
+				alphaTestEffect.VertexColorEnabled = true;
 			}
         } // End of SetEffectParameters()
 

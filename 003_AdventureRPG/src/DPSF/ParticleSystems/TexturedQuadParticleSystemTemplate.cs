@@ -52,18 +52,18 @@ namespace DPSF.ParticleSystems
         protected override void SetQuadVertices(VertexPositionColorTexture[] vertices, int index, DPSFParticle Particle)
         {
             // Get the current particle
-            DefaultAnimatedTexturedQuadParticle cT = (DefaultAnimatedTexturedQuadParticle)Particle;
+            DefaultAnimatedTexturedQuadParticle cParticle = (DefaultAnimatedTexturedQuadParticle)Particle;
 
             // The camera's right and up directions in world space are the view matrix's first two
             // columns, so quads built along them always face the camera.
-            Vector3 right = new Vector3(View.M11, View.M21, View.M31) * (cT.Width / 2);
-            Vector3 up = new Vector3(View.M12, View.M22, View.M32) * (cT.Height / 2);
+            Vector3 right = new Vector3(View.M11, View.M21, View.M31) * (cParticle.Width / 2);
+            Vector3 up = new Vector3(View.M12, View.M22, View.M32) * (cParticle.Height / 2);
 
             // Round the quad from the top left, as the base's indices expect.
-            vertices[index] = new VertexPositionColorTexture(cT.Position - right + up, cT.Color, new Vector2(0, 0));
-            vertices[index + 1] = new VertexPositionColorTexture(cT.Position + right + up, cT.Color, new Vector2(1, 0));
-            vertices[index + 2] = new VertexPositionColorTexture(cT.Position + right - up, cT.Color, new Vector2(1, 1));
-            vertices[index + 3] = new VertexPositionColorTexture(cT.Position - right - up, cT.Color, new Vector2(0, 1));
+            vertices[index] = new VertexPositionColorTexture(cParticle.Position - right + up, cParticle.Color, new Vector2(0, 0));
+            vertices[index + 1] = new VertexPositionColorTexture(cParticle.Position + right + up, cParticle.Color, new Vector2(1, 0));
+            vertices[index + 2] = new VertexPositionColorTexture(cParticle.Position + right - up, cParticle.Color, new Vector2(1, 1));
+            vertices[index + 3] = new VertexPositionColorTexture(cParticle.Position - right - up, cParticle.Color, new Vector2(0, 1));
 
         } // End of SetQuadVertices()
 
